@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace NorlaLio.JsonClass
+{
+    /// <summary>
+    /// Root of a JSON tree, tagged "ROOT"; InitFields uses that tag to tell it from other list
+    /// nodes.
+    /// </summary>
+    public class JsonDocumentClass : JsonListClass
+    {
+        //---------------------------------------------------------------------
+        // CONSTRUCTOR
+
+        public JsonDocumentClass() :
+            base("", "ROOT", null)
+        {
+        }
+
+        //---------------------------------------------------------------------
+        // CREE LE JSON
+        // GENERE UN JSON A PARTIR DE LA STRUCTURE JSON STOCKE EN MEMOIRE
+
+        public String ToJson()
+        {
+            StringBuilder jsonDocument = new StringBuilder();
+
+            jsonDocument.Append("{");
+
+            // Children are joined with ", " inside braces; an empty document gives "{}".
+            for (int elements = 0; elements < Elements.Count; elements++)
+            {
+                if (elements == 0) jsonDocument.Append(Elements[elements].ToJson());
+                else jsonDocument.Append(", " + Elements[elements].ToJson());
+            }
+
+            jsonDocument.Append("}");
+
+            return jsonDocument.ToString();
+        }
+
+        //---------------------------------------------------------------------
+        // CONSTRUIT LE CLASS A PARTIR D UN JSON
+
+        public void Load(JsonStructureClass pList)
+        {
+            // Clears first, so the structure's copied children replace the old content instead of
+            // adding to it.
+            Elements.Clear();
+
+            foreach (JsonElementClass element in pList.Elements)
+            {
+                AddElement(element);
+            }
+        }
+        //---------------------------------------------------------------------
+        // PARSE UNE CHAINE DE CARACTERE POUR TRANSFORMER EN JSON
+
+        public void Load(String pstrJson)
+        {
+            // Token parser: the text is split on commas and newlines only, so it expects one key
+            // or brace per line. A comma inside a string value splits it; the value branch joins
+            // those pieces back.
+            String[] jsonParser = pstrJson.Split(new char[] { ',', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+
+            Elements.Clear();
+
+            // Skips the first and last tokens, taken as the outer braces. The recursive call
+            // returns the index of the last token it used, and the loop then steps past it.
+            for (int parser = 1; parser < jsonParser.Length - 1; parser++)
+            {
+                parser = JsonConstrutor(jsonParser, parser, Elements, this);
+            }
+        }
+
+        /// <summary>
+        /// Parses the node that starts at piIndex into pList and returns the index of its last
+        /// token. On any exception it returns the token count, which stops every enclosing loop.
+        /// </summary>
+        private int JsonConstrutor(String[] pJsonParser, int piIndex, List<JsonElementClass> pList, JsonElementClass pParent)
+        {
+            try
+            {
+                if (pJsonParser[piIndex].Trim() == "{")
+                {
+                    JsonStructureClass jsonElement = new JsonStructureClass(pParent);
+
+                    piIndex++; //déplace sur l'élément suivant
+                    for (; piIndex < pJsonParser.Length - 1 && pJsonParser[piIndex].Trim() != "}"; piIndex++)
+                        piIndex = JsonConstrutor(pJsonParser, piIndex, jsonElement.Elements, jsonElement);
+
+                    pList.Add(jsonElement);
+                }
+                else
+                {
+                    // Splits at every colon, so a value that holds a colon, such as a time, keeps
+                    // only its part before the first colon.
+                    String[] strElement = pJsonParser[piIndex].Split(':');
+
+                    if (piIndex < pJsonParser.Length - 1 && strElement[1].Trim() == "[")
+                    {
+                        JsonArrayClass listClass = new JsonArrayClass(strElement[0].Replace("\"", ""), pParent);
+
+                        piIndex++; //déplace sur l'élément suivant
+                        for (; piIndex < pJsonParser.Length - 1 && pJsonParser[piIndex].Trim() != "]"; piIndex++)
+                            piIndex = JsonConstrutor(pJsonParser, piIndex, listClass.Elements, listClass);
+
+                        pList.Add(listClass);
+                    }
+                    else
+                    {
+                        if (strElement[1].Trim() == "{")
+                        {
+                            JsonStructureClass jsonElement = new JsonStructureClass(strElement[0].Trim(), pParent);
+
+                            piIndex++; //déplace sur l'élément suivant
+                            for (; piIndex < pJsonParser.Length - 1 && pJsonParser[piIndex].Trim() != "}"; piIndex++)
+                                piIndex = JsonConstrutor(pJsonParser, piIndex, jsonElement.Elements, jsonElement);
+
+                            pList.Add(jsonElement);
+                        }
+                        else
+                        {
+                            String line = strElement[1].Trim();
+
+                            // Joins the following tokens while they are neither a new key nor a
+                            // closing bracket. For example "a, b" rebuilds as "a,b" with the
+                            // commas put back.
+                            while (piIndex + 1 < pJsonParser.Length - 1 && !pJsonParser[piIndex + 1].Contains("\":") && pJsonParser[piIndex + 1].Trim() != "}" && pJsonParser[piIndex + 1].Trim() != "]")
+                            {
+                                piIndex++;
+                                line += ',' + pJsonParser[piIndex];
+                            }
+
+                            String strType;
+                            // The type comes from the joined line: quoted means TEXT, true/false
+                            // means LOGICAL, anything else NUMERIC. The stored value is taken from
+                            // strElement[1] only, with quotes removed.
+                            if (line[0] == '"' && line[line.Length - 1] == '"') strType = "TEXT";
+                            else
+                            {
+                                if (line.ToLower() == "true" || line.ToLower() == "false") strType = "LOGICAL";
+                                else strType = "NUMERIC";
+                            }
+
+                            JsonValueClass classValue = new JsonValueClass(strElement[0].Trim().Replace("\"", ""), strElement[1].Trim().Replace("\"", ""), strType, pParent);
+
+                            pList.Add(classValue);
+                        }
+                    }
+                }
+
+                return piIndex;
+            }
+            catch (Exception) { }
+
+            return pJsonParser.Length;
+        }
+    }
+}

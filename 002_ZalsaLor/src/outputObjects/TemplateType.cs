@@ -1,0 +1,111 @@
+namespace ZalsaLor.outputObjects
+{
+using System;
+
+/// <summary>
+/// <para>Class of static instances for all TemplateType values that may exist for an ActiveOne template.</para>
+///      Values are:
+///      <list type="bullet">
+/// 	    <item>Body Template</item>
+///         <item>Header Template</item>
+/// 	    <item>Footer Template</item>
+///         <item>Insert Template</item>
+///         <item>Multipart Template</item>
+///      </list>
+/// </summary>
+/// <threadsafety static="true" instance="false" />
+public class TemplateType
+{
+    /// <summary>
+    /// This is the body template type.
+    /// </summary>
+    public static readonly TemplateType BODY = new TemplateType { Name = "Body Template" };
+
+    /// <summary>
+    /// This is the header template type.
+    /// </summary>
+    public static readonly TemplateType HEADER = new TemplateType { Name = "Header Template" };
+
+    /// <summary>
+    /// This is the footer template type.
+    /// </summary>
+    public static readonly TemplateType FOOTER = new TemplateType { Name = "Footer Template" };
+
+    /// <summary>
+    /// This is the insert template type.
+    /// </summary>
+    public static readonly TemplateType INSERT = new TemplateType { Name = "Insert Template" };
+
+    /// <summary>
+    /// This is the multipart template type.
+    /// </summary>
+    public static readonly TemplateType MULTIPART = new TemplateType { Name = "Multipart Template" };
+
+    /// <summary>
+    /// Returns the TemplateTYpe object for the given String name or <code>null</code>, if the given name does not
+    /// correspond to one of the defined TemplateTypes.
+    /// </summary>
+    /// <param name="name">String name to be converted to a TemplateType.</param>
+    /// <returns>TemplateType object if the given name equals one of the TemplateTypes defined in this class,
+    ///          <code>null</code> otherwise.</returns>
+    public static TemplateType ConvertNameToTemplateType(String name)
+    {
+        // Body
+        TemplateType bodyTemplateType = BODY;
+        // String.Equals is ordinal and case-sensitive, and a null name matches nothing.
+        if (String.Equals(name, bodyTemplateType.Name))
+        {
+            // The shared static instance is returned, so callers can compare by reference with
+            // BODY, HEADER and the others.
+            return bodyTemplateType;
+        }
+
+        // Header
+        TemplateType headerTemplateType = HEADER;
+        if (String.Equals(name, headerTemplateType.Name))
+        {
+            return headerTemplateType;
+        }
+
+        // Footer
+        TemplateType footerTemplateType = FOOTER;
+        if (String.Equals(name, footerTemplateType.Name))
+        {
+            return footerTemplateType;
+        }
+
+        // Insert
+        TemplateType insertTemplateType = INSERT;
+        if (String.Equals(name, insertTemplateType.Name))
+        {
+            return insertTemplateType;
+        }
+
+        // Multipart
+        TemplateType multipartTemplateType = MULTIPART;
+        if (String.Equals(name, multipartTemplateType.Name))
+        {
+            return multipartTemplateType;
+        }
+
+        // An unknown or null name yields null rather than throwing; Template.TemplateType passes
+        // this null on.
+        return null;
+    }
+
+
+    /// <summary>
+    /// <para>The name with which the TemplateType's value is represented as a String in the 
+    /// XML layer has been delivered as.</para>
+    ///      Possible values are:
+    ///      <list type="bullet">
+    /// 	    <item>Body Template</item>
+    ///         <item>Header Template</item>
+    /// 	    <item>Footer Template</item>
+    ///         <item>Insert Template</item>
+    ///         <item>Multipart Template</item>
+    ///      </list>
+    /// </summary>
+    public String Name { get; private set; }
+}
+}
