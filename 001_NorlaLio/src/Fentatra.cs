@@ -260,27 +260,27 @@ namespace NorlaLio
             {
                 case "pdf":
                     user.ExtString = "pdf" ;
-                    user.SaveFormat = FileExtension.PDF;
+                    user.SaveFormat = FileExtension.Pdf;
                     break;
                 case "jpeg":
                     user.ExtString = "jpg" ;
-                    user.SaveFormat = FileExtension.JPEG;
+                    user.SaveFormat = FileExtension.Jpeg;
                     break;
                 case "doc":
                     user.ExtString = "doc";
-                    user.SaveFormat = FileExtension.DOC;
+                    user.SaveFormat = FileExtension.Doc;
                     break;
                 case "docx":
                     user.ExtString = "docx";
-                    user.SaveFormat = FileExtension.DOCX;
+                    user.SaveFormat = FileExtension.Docx;
                     break;
                 case "wordml":
                     user.ExtString = "wordml";
-                    user.SaveFormat = FileExtension.WORDML;
+                    user.SaveFormat = FileExtension.WordMl;
                     break;
                 default:
                     user.ExtString = "pdf";
-                    user.SaveFormat = FileExtension.PDF;
+                    user.SaveFormat = FileExtension.Pdf;
                     break;
             }
 

@@ -185,13 +185,13 @@ namespace NorlaLio
             Condition testType = new Condition
             {
                 Field = "Finance",
-                ConditionOperator = ConditionOperator.EQUAL,
+                ConditionOperator = ConditionOperator.Equal,
                 Value = "B2B"
             };
 
             Filter singleFilter1_1 = new Filter
             {
-                FilterOperator = FilterOperator.OR,
+                FilterOperator = FilterOperator.Or,
                 ConditionList = new List<Condition>()
                         {
                             testType, testType
@@ -200,7 +200,7 @@ namespace NorlaLio
 
             Filter singleFilter1_2 = new Filter
             {
-                FilterOperator = FilterOperator.AND,
+                FilterOperator = FilterOperator.And,
                 ConditionList = new List<Condition>()
                         {
                          testType,testType, testType
@@ -209,7 +209,7 @@ namespace NorlaLio
 
             Filter singleFilter1 = new Filter
             {
-                FilterOperator = FilterOperator.OR,
+                FilterOperator = FilterOperator.Or,
                 FilterList = new List<Filter>()
                         {
                          singleFilter1_1,singleFilter1_2      
@@ -257,8 +257,8 @@ namespace NorlaLio
 
             SaveLocation = @"C:/temp/xdbase",
             SaveName = "MyFirstDocument",
-            SaveNameSuffix = FileNameSuffix.DATETIME,
-            SaveFormat = FileExtension.TIFF,
+            SaveNameSuffix = FileNameSuffix.timestamp_date_time,
+            SaveFormat = FileExtension.Tiff,
 
 
             MailTo = "",

@@ -1,13 +1,13 @@
 namespace ZalsaLor.services
 {
     /// <summary>
-    /// Values follow declaration order, Bmp = 0 up to Xps = 22; inserting a member shifts every
-    /// later value.
+    /// Values follow declaration order, Bmp = 0 up to Tiff = 23; inserting a member shifts every
+    /// later value, so new members go at the end.
     /// </summary>
     public enum FileExtension : int
     {
         Bmp, Doc, Docm, Docx, Dot, Dotm, Dotx, Emf, Epub, FlatOpc, Html, Jpeg, Mhtml, Odt, Ott, Pdf, PdfA1b, Png, Rtf, Text, 
-        WordMl, XamlFlow, Xps
+        WordMl, XamlFlow, Xps, Tiff
     }
 
     /// <summary>
