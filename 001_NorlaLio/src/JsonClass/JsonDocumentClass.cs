@@ -113,7 +113,7 @@ namespace NorlaLio.JsonClass
                     {
                         if (strElement[1].Trim() == "{")
                         {
-                            JsonStructureClass jsonElement = new JsonStructureClass(strElement[0].Trim(), pParent);
+                            JsonStructureClass jsonElement = new JsonStructureClass(strElement[0].Trim().Replace("\"", ""), pParent);
 
                             piIndex++; //déplace sur l'élément suivant
                             for (; piIndex < pJsonParser.Length - 1 && pJsonParser[piIndex].Trim() != "}"; piIndex++)
