@@ -15,4 +15,17 @@ trap cleanup EXIT
 Xvfb :97 -nolisten tcp >"$TEST_WORK/xvfb.log" 2>&1 & pids+=($!)
 export DISPLAY=:97
 
+# Stand-in document server (stubs/docserver.py): HTTPS on 8443, its certificate written to $TEST_WORK/docserver.der.
+/usr/bin/python3 stubs/docserver.py --port 8443 --user demo --password demo --cert "$TEST_WORK/docserver.der" \
+  >"$TEST_WORK/docserver.log" 2>&1 & pids+=($!)
+
+# Waits until each server answers on its port.
+for port in 8443; do
+  for _ in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.1; done
+done
+
 dotnet test tests/Tests.csproj "$@"
+
+# The example, as the README runs it, from the folder where the stand-in wrote its certificate.
+dotnet build example/Example.csproj -v q -nologo
+(cd "$TEST_WORK" && mono "$OLDPWD/example/bin/Debug/net48/Example.exe")

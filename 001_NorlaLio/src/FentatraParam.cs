@@ -228,12 +228,13 @@ namespace NorlaLio
             UserName = "",
             Password = "",
             HttpPort = 80,
-            HttpsPort = 443,
-			ServerAlias = "virgo.renralin.com",
+            HttpsPort = NorlaLio.Properties.Settings.Default.RenraLinHttpsPort,
+			ServerAlias = NorlaLio.Properties.Settings.Default.RenraLinServerAlias,
 			ServerName = "virgo.cloudapp.net",
 			SecuredConnection = true,
             UseHostAlias = true,
-            AdditionalcertificatePath = null,
+            // An empty setting means no additional certificate.
+            AdditionalcertificatePath = string.IsNullOrEmpty(NorlaLio.Properties.Settings.Default.RenraLinAdditionalCertificatePath) ? null : NorlaLio.Properties.Settings.Default.RenraLinAdditionalCertificatePath,
             IgnoreHostnameVerification = false,
 
             ExtString = "Pdf",

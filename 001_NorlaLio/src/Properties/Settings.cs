@@ -25,6 +25,33 @@ namespace NorlaLio.Properties
 				return ((string)(this["NorlaLio_eu_europa_ec_checkVatService"]));
 			}
 		}
+		
+		[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		[global::System.Configuration.ApplicationScopedSettingAttribute()]
+		[global::System.Configuration.DefaultSettingValueAttribute("virgo.renralin.com")]
+		public string RenraLinServerAlias {
+			get {
+				return ((string)(this["RenraLinServerAlias"]));
+			}
+		}
+		
+		[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		[global::System.Configuration.ApplicationScopedSettingAttribute()]
+		[global::System.Configuration.DefaultSettingValueAttribute("443")]
+		public int RenraLinHttpsPort {
+			get {
+				return ((int)(this["RenraLinHttpsPort"]));
+			}
+		}
+		
+		[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		[global::System.Configuration.ApplicationScopedSettingAttribute()]
+		[global::System.Configuration.DefaultSettingValueAttribute("")]
+		public string RenraLinAdditionalCertificatePath {
+			get {
+				return ((string)(this["RenraLinAdditionalCertificatePath"]));
+			}
+		}
 	}
 }
 namespace NorlaLio {

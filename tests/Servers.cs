@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using Xunit;
+
+// Several jobs share static state (the validation callback, Fentatra's settings), so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Where tests/run.sh starts the servers and stand-ins, and the folder it gives them.</summary>
+    internal static class Servers
+    {
+        public static readonly string Work = Environment.GetEnvironmentVariable("TEST_WORK") ?? Path.GetTempPath();
+        public const int DocServerPort = 8443;
+        public const string DocUser = "demo", DocPassword = "demo";
+        public static readonly string DocServerCertificate = Path.Combine(Work, "docserver.der");
+        public static readonly string DocServerUrl = "https://localhost:" + DocServerPort + "/xbi/rest/renralin/";
+
+        public static string NewFolder()
+        {
+            string folder = Path.Combine(Work, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+    }
+}
