@@ -16,6 +16,10 @@ namespace Tests
         public static readonly string DocServerCertificate = Path.Combine(Work, "docserver.der");
         public static readonly string DocServerUrl = "https://localhost:" + DocServerPort + "/xbi/rest/renralin/";
 
+        public const int VatServicePort = 8089;
+        // Nothing listens there: a server that is down.
+        public const int ClosedPort = 9;
+
         public static string NewFolder()
         {
             string folder = Path.Combine(Work, Guid.NewGuid().ToString("N"));

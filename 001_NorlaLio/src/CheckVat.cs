@@ -53,6 +53,7 @@ public class CheckVat {
 			Stream receiveStream = httpResponse.GetResponseStream();
 			StreamReader readStream = new StreamReader(receiveStream);
 			string readStr = readStream.ReadToEnd();
+			httpResponse.Close();
 			if (readStr.IndexOf("Yes, valid VAT number") > 0)
 				return true;
 			else
