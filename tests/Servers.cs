@@ -17,6 +17,8 @@ namespace Tests
         public static readonly string DocServerUrl = "https://localhost:" + DocServerPort + "/xbi/rest/renralin/";
 
         public const int VatServicePort = 8089;
+        public const int CalendarPort = 8090;
+        public const string CalendarKey = "test-key", CalendarToken = "test-token";
         // Nothing listens there: a server that is down.
         public const int ClosedPort = 9;
 

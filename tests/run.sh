@@ -22,8 +22,11 @@ export DISPLAY=:97
 # Stand-in VAT service (stubs/vatservice.py) on 8089; the tests reach it as their HTTP proxy.
 /usr/bin/python3 stubs/vatservice.py --port 8089 >"$TEST_WORK/vatservice.log" 2>&1 & pids+=($!)
 
+# Stand-in calendar API (stubs/calendarapi.py) on 8090.
+/usr/bin/python3 stubs/calendarapi.py --port 8090 --key test-key --token test-token >"$TEST_WORK/calendarapi.log" 2>&1 & pids+=($!)
+
 # Waits until each server answers on its port.
-for port in 8443 8089; do
+for port in 8443 8089 8090; do
   for _ in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.1; done
 done
 

@@ -149,8 +149,8 @@ namespace NorlaLio.GoogleClass
                 // The response is decoded as Windows-1252, not UTF-8, so non-ASCII characters in a
                 // UTF-8 reply come out as mojibake.
                 System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(1252);
-                StreamReader loResponseStream = new
-                    StreamReader(request.GetResponse().GetResponseStream(), encoding);
+                using (StreamReader loResponseStream = new
+                    StreamReader(request.GetResponse().GetResponseStream(), encoding))
 
                 return loResponseStream.ReadToEnd();
             }
@@ -197,11 +197,11 @@ namespace NorlaLio.GoogleClass
         public static DateTime ConvertGoogleDateFormatToDateTime(String pstrGoogleDate)
         {
             // Input must contain a 'T', or googleDate[1] throws. Only a '+' offset is removed from
-            // the seconds; a "Z" or '-' offset makes int.Parse throw.
+            // the time; a "Z" or '-' offset makes int.Parse throw.
             String[] googleDate = pstrGoogleDate.Split('T');
 
             String[] date = googleDate[0].Split('-');
-            String[] time = googleDate[1].Split(':');
+            String[] time = googleDate[1].Split('+')[0].Split(':');
 
             int iYear = int.Parse(date[0]);
             int iMonth = int.Parse(date[1]);

@@ -28,6 +28,15 @@ namespace NorlaLio.Properties
 		
 		[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
 		[global::System.Configuration.ApplicationScopedSettingAttribute()]
+		[global::System.Configuration.DefaultSettingValueAttribute("https://www.googleapis.com/calendar/v3/")]
+		public string GoogleCalendarApiUrl {
+			get {
+				return ((string)(this["GoogleCalendarApiUrl"]));
+			}
+		}
+		
+		[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		[global::System.Configuration.ApplicationScopedSettingAttribute()]
 		[global::System.Configuration.DefaultSettingValueAttribute("virgo.renralin.com")]
 		public string RenraLinServerAlias {
 			get {

@@ -12,7 +12,7 @@ namespace NorlaLio.GoogleClass.Calendar
         {
             strGoogleID = "primary";
             strKind = "calendar#calendar";
-            _strApiUrl = "https://www.googleapis.com/calendar/v3/calendars/";
+            _strApiUrl = Properties.Settings.Default.GoogleCalendarApiUrl + "calendars/";
         }
 
         public void SetCalendarID(string pstrCalendarID)
@@ -56,7 +56,7 @@ namespace NorlaLio.GoogleClass.Calendar
 
         public List GetCalendarList()
         {
-            NorlaLio.JsonClass.JsonDocumentClass jDic = JsonRequest("https://www.googleapis.com/calendar/v3/users/me/", "calendarList", null, "", "");
+            NorlaLio.JsonClass.JsonDocumentClass jDic = JsonRequest(Properties.Settings.Default.GoogleCalendarApiUrl + "users/me/", "calendarList", null, "", "");
             if (jDic != null)
             {
                 List actual = new List();
@@ -79,16 +79,16 @@ namespace NorlaLio.GoogleClass.Calendar
             if (pEvent != null)
             {
                 if (String.IsNullOrEmpty(pEvent.strGoogleID))
-                    ret = JsonRequest("https://www.googleapis.com/calendar/v3/calendars/", strGoogleID + "/events", null, "", pEvent.Commit().ToJson());
+                    ret = JsonRequest(Properties.Settings.Default.GoogleCalendarApiUrl + "calendars/", strGoogleID + "/events", null, "", pEvent.Commit().ToJson());
                 else
-                    ret = JsonRequest("https://www.googleapis.com/calendar/v3/calendars/", strGoogleID + "/events", null, "", pEvent.Commit().ToJson());
+                    ret = JsonRequest(Properties.Settings.Default.GoogleCalendarApiUrl + "calendars/", strGoogleID + "/events", null, "", pEvent.Commit().ToJson());
             }
             return ret;
         }
 
         public NorlaLio.JsonClass.JsonDocumentClass DeleteEvent(string pstrIdEvent)
         {
-            return JsonRequest("https://www.googleapis.com/calendar/v3/calendars/", strGoogleID + "/events/" + pstrIdEvent, null, "", "");
+            return JsonRequest(Properties.Settings.Default.GoogleCalendarApiUrl + "calendars/", strGoogleID + "/events/" + pstrIdEvent, null, "X-HTTP-Method-Override: DELETE", "{}");
         }
 
         public GoogleEventClass GetEvent(string pstrEventID)

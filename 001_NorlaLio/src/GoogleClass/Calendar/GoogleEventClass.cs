@@ -23,7 +23,7 @@ namespace NorlaLio.GoogleClass.Calendar
             base()
         {
             strKind = "calendar#event";
-            _strApiUrl = "https://www.googleapis.com/calendar/v3/calendars/";
+            _strApiUrl = Properties.Settings.Default.GoogleCalendarApiUrl + "calendars/";
         }
 
         public GoogleEventClass(JsonDocumentClass pGoogleData) :
