@@ -19,6 +19,13 @@ namespace Tests
         public const int VatServicePort = 8089;
         public const int CalendarPort = 8090;
         public const string CalendarKey = "test-key", CalendarToken = "test-token";
+        public const int FtpPort = 2121;
+        public const string FtpUser = "ftpuser", FtpPassword = "ftppass";
+        public static readonly string FtpRoot = Path.Combine(Work, "ftp");
+        public const int SmtpPort = 2525;
+        public static readonly string MailDir = Path.Combine(Work, "maildir");
+        public const int ImapPort = 1143;
+        public const string ImapUser = "alice", ImapPassword = "secret";
         // Nothing listens there: a server that is down.
         public const int ClosedPort = 9;
 

@@ -25,10 +25,54 @@ export DISPLAY=:97
 # Stand-in calendar API (stubs/calendarapi.py) on 8090.
 /usr/bin/python3 stubs/calendarapi.py --port 8090 --key test-key --token test-token >"$TEST_WORK/calendarapi.log" 2>&1 & pids+=($!)
 
+# Real servers from Debian's packages: FTP (pyftpdlib) on 2121, SMTP (aiosmtpd, into a Maildir) on 2525,
+# IMAP (dovecot, from a config of its own) on 1143 with user alice and the folders INBOX, Invoices and Archive.
+chmod 755 "$TEST_WORK"
+mkdir -p "$TEST_WORK/ftp" "$TEST_WORK/dovecot" "$TEST_WORK/imapmail/alice"
+/usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 2121 -w -d "$TEST_WORK/ftp" -u ftpuser -P ftppass -r 30000-30010 \
+  >"$TEST_WORK/ftp.log" 2>&1 & pids+=($!)
+/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$TEST_WORK/maildir" \
+  >"$TEST_WORK/smtp.log" 2>&1 & pids+=($!)
+cat >"$TEST_WORK/dovecot/dovecot.conf" <<CONF
+protocols = imap
+listen = 127.0.0.1
+base_dir = $TEST_WORK/dovecot/run
+log_path = $TEST_WORK/dovecot/dovecot.log
+ssl = no
+disable_plaintext_auth = no
+auth_failure_delay = 0
+mail_location = maildir:~/Maildir
+mail_uid = mail
+mail_gid = mail
+first_valid_uid = 8
+passdb {
+  driver = passwd-file
+  args = $TEST_WORK/dovecot/passwd
+}
+userdb {
+  driver = static
+  args = uid=mail gid=mail home=$TEST_WORK/imapmail/%u
+}
+service imap-login {
+  inet_listener imap {
+    address = 127.0.0.1
+    port = 1143
+  }
+  inet_listener imaps {
+    port = 0
+  }
+}
+CONF
+echo "alice:{PLAIN}secret:8:8::$TEST_WORK/imapmail/alice::" >"$TEST_WORK/dovecot/passwd"
+chown -R mail:mail "$TEST_WORK/imapmail"
+dovecot -F -c "$TEST_WORK/dovecot/dovecot.conf" & pids+=($!)
+
 # Waits until each server answers on its port.
-for port in 8443 8089 8090; do
+for port in 8443 8089 8090 2121 2525 1143; do
   for _ in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.1; done
 done
+
+for folder in Invoices Archive; do doveadm -c "$TEST_WORK/dovecot/dovecot.conf" mailbox create -u alice $folder; done
 
 dotnet test tests/Tests.csproj "$@"
 
