@@ -26,6 +26,9 @@ namespace Tests
         public static readonly string MailDir = Path.Combine(Work, "maildir");
         public const int ImapPort = 1143;
         public const string ImapUser = "alice", ImapPassword = "secret";
+        public static readonly string EidPhoto = Path.Combine(Work, "eid", "photo.jpg");
+        public static readonly string EidModuleWithoutCard = Environment.GetEnvironmentVariable("EID_MODULE_WITHOUT_CARD");
+        public static readonly string ScalePort = Path.Combine(Work, "scale");
         // Nothing listens there: a server that is down.
         public const int ClosedPort = 9;
 

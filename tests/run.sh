@@ -67,6 +67,44 @@ echo "alice:{PLAIN}secret:8:8::$TEST_WORK/imapmail/alice::" >"$TEST_WORK/dovecot
 chown -R mail:mail "$TEST_WORK/imapmail"
 dovecot -F -c "$TEST_WORK/dovecot/dovecot.conf" & pids+=($!)
 
+# The eID card stands in as a SoftHSM2 token with one public data object per field; a module without a card is
+# OpenSC's, with no reader.
+export SOFTHSM2_CONF="$TEST_WORK/eid/softhsm2.conf"
+mkdir -p "$TEST_WORK/eid/tokens"
+echo "directories.tokendir = $TEST_WORK/eid/tokens" >"$SOFTHSM2_CONF"
+softhsm2-util --init-token --free --label card --pin 1234 --so-pin 5678 >/dev/null
+printf '\xff\xd8\xff\xe0 blank photo \xff\xd9' >"$TEST_WORK/eid/photo.jpg"
+while IFS='=' read -r label value; do
+  printf '%s' "$value" >"$TEST_WORK/eid/$label"
+  pkcs11-tool --module /usr/lib/softhsm/libsofthsm2.so --login --pin 1234 --type data --label "$label" \
+    --write-object "$TEST_WORK/eid/$label" >/dev/null 2>&1
+done <<CARD
+surname=Peeters
+firstnames=Alice Marie
+first_letter_of_third_given_name=J
+card_number=592123456789
+national_number=85073003328
+date_of_birth=30.07.1985
+location_of_birth=Gent
+gender=F
+nationality=Belg
+validity_begin_date=01.01.2024
+validity_end_date=01.01.2034
+address_street_and_number=Kerkstraat 1
+address_municipality=Gent
+address_zip=9000
+CARD
+pkcs11-tool --module /usr/lib/softhsm/libsofthsm2.so --login --pin 1234 --type data --label PHOTO_FILE \
+  --write-object "$TEST_WORK/eid/photo.jpg" >/dev/null 2>&1
+export EID_MODULE_WITHOUT_CARD=$(dpkg -L opensc-pkcs11 | grep '/opensc-pkcs11.so$' | head -n 1)
+
+# The serial scale: a pty pair, ScaleClass on $TEST_WORK/scale, the stand-in scale on the other end; the pty's
+# missing modem lines stand in through stubs/ptymodem.c, preloaded into the test run.
+gcc -shared -fPIC -o "$TEST_WORK/ptymodem.so" stubs/ptymodem.c -ldl
+socat pty,raw,echo=0,link="$TEST_WORK/scale" pty,raw,echo=0,link="$TEST_WORK/scale-device" & pids+=($!)
+for _ in $(seq 100); do [ -e "$TEST_WORK/scale-device" ] && break; sleep 0.1; done
+/usr/bin/python3 stubs/scale.py "$TEST_WORK/scale-device" 12.50 0.75 >"$TEST_WORK/scale.log" 2>&1 & pids+=($!)
+
 # Waits until each server answers on its port.
 for port in 8443 8089 8090 2121 2525 1143; do
   for _ in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.1; done
@@ -74,7 +112,7 @@ done
 
 for folder in Invoices Archive; do doveadm -c "$TEST_WORK/dovecot/dovecot.conf" mailbox create -u alice $folder; done
 
-dotnet test tests/Tests.csproj "$@"
+LD_PRELOAD="$TEST_WORK/ptymodem.so" dotnet test tests/Tests.csproj "$@"
 
 # The example, as the README runs it, from the folder where the stand-in wrote its certificate.
 dotnet build example/Example.csproj -v q -nologo

@@ -19,7 +19,7 @@ namespace NorlaLio
 
 		public int Com_Init()
 		{
-			WinDir = Environment.SystemDirectory.Substring(0, 3);
+			WinDir = string.Concat(Environment.SystemDirectory.Take(3));
 
 			if (sp == null)
 			{
@@ -28,7 +28,6 @@ namespace NorlaLio
 					sp = new SerialPort(Com_Port, 9600, Parity.Odd, 7, StopBits.One);
 					sp.ReadTimeout = 100;
 					sp.WriteTimeout = 100;
-					sp.DiscardNull = false;
 
 					sp.Close();
 					sp.Open();
