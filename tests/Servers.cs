@@ -29,6 +29,8 @@ namespace Tests
         public static readonly string EidPhoto = Path.Combine(Work, "eid", "photo.jpg");
         public static readonly string EidModuleWithoutCard = Environment.GetEnvironmentVariable("EID_MODULE_WITHOUT_CARD");
         public static readonly string ScalePort = Path.Combine(Work, "scale");
+        public const int ShopPort = 8091;
+        public const string ShopKey = "SHOPKEY123";
         // Nothing listens there: a server that is down.
         public const int ClosedPort = 9;
 

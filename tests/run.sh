@@ -25,6 +25,10 @@ export DISPLAY=:97
 # Stand-in calendar API (stubs/calendarapi.py) on 8090.
 /usr/bin/python3 stubs/calendarapi.py --port 8090 --key test-key --token test-token >"$TEST_WORK/calendarapi.log" 2>&1 & pids+=($!)
 
+# Stand-in shop web service (stubs/shopservice.py) on 8091, storing images under $TEST_WORK/shop.
+/usr/bin/python3 stubs/shopservice.py --port 8091 --key SHOPKEY123 --store "$TEST_WORK/shop" \
+  >"$TEST_WORK/shopservice.log" 2>&1 & pids+=($!)
+
 # Real servers from Debian's packages: FTP (pyftpdlib) on 2121, SMTP (aiosmtpd, into a Maildir) on 2525,
 # IMAP (dovecot, from a config of its own) on 1143 with user alice and the folders INBOX, Invoices and Archive.
 chmod 755 "$TEST_WORK"
@@ -106,7 +110,7 @@ for _ in $(seq 100); do [ -e "$TEST_WORK/scale-device" ] && break; sleep 0.1; do
 /usr/bin/python3 stubs/scale.py "$TEST_WORK/scale-device" 12.50 0.75 >"$TEST_WORK/scale.log" 2>&1 & pids+=($!)
 
 # Waits until each server answers on its port.
-for port in 8443 8089 8090 2121 2525 1143; do
+for port in 8443 8089 8090 8091 2121 2525 1143; do
   for _ in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.1; done
 done
 
