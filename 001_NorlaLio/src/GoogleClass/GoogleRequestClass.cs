@@ -151,8 +151,7 @@ namespace NorlaLio.GoogleClass
                 System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(1252);
                 using (StreamReader loResponseStream = new
                     StreamReader(request.GetResponse().GetResponseStream(), encoding))
-
-                return loResponseStream.ReadToEnd();
+                    return loResponseStream.ReadToEnd();
             }
             catch (Exception e)
             {
