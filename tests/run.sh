@@ -77,11 +77,15 @@ export SOFTHSM2_CONF="$TEST_WORK/eid/softhsm2.conf"
 mkdir -p "$TEST_WORK/eid/tokens"
 echo "directories.tokendir = $TEST_WORK/eid/tokens" >"$SOFTHSM2_CONF"
 softhsm2-util --init-token --free --label card --pin 1234 --so-pin 5678 >/dev/null
+write_card_object() {  # label, file
+  pkcs11-tool --module /usr/lib/softhsm/libsofthsm2.so --login --pin 1234 --type data --label "$1" \
+    --write-object "$2" >/dev/null 2>&1
+}
 printf '\xff\xd8\xff\xe0 blank photo \xff\xd9' >"$TEST_WORK/eid/photo.jpg"
+write_card_object PHOTO_FILE "$TEST_WORK/eid/photo.jpg"
 while IFS='=' read -r label value; do
   printf '%s' "$value" >"$TEST_WORK/eid/$label"
-  pkcs11-tool --module /usr/lib/softhsm/libsofthsm2.so --login --pin 1234 --type data --label "$label" \
-    --write-object "$TEST_WORK/eid/$label" >/dev/null 2>&1
+  write_card_object "$label" "$TEST_WORK/eid/$label"
 done <<CARD
 surname=Peeters
 firstnames=Alice Marie
@@ -98,8 +102,6 @@ address_street_and_number=Kerkstraat 1
 address_municipality=Gent
 address_zip=9000
 CARD
-pkcs11-tool --module /usr/lib/softhsm/libsofthsm2.so --login --pin 1234 --type data --label PHOTO_FILE \
-  --write-object "$TEST_WORK/eid/photo.jpg" >/dev/null 2>&1
 export EID_MODULE_WITHOUT_CARD=$(dpkg -L opensc-pkcs11 | grep '/opensc-pkcs11.so$' | head -n 1)
 
 # The serial scale: a pty pair, ScaleClass on $TEST_WORK/scale, the stand-in scale on the other end; the pty's
