@@ -48,13 +48,15 @@ namespace Tests
             string xmlFile = Path.Combine(folder, "data.xml");
             File.WriteAllText(xmlFile, InvoiceXml);
 
-            // Position 1 is Letter, whose data set is Customer.xsd.
-            fentatra.GetAllTemplatesString();
+            // Position 1 is Letter, whose data set is Customer.xsd; it replaces a template picked by name.
+            fentatra.SetTemplateByName("Reminder.xta");
             fentatra.SetTemplateByPosition(1);
             Assert.Equal(1, fentatra.TemplateIndex);
             string saved = fentatra.CreateDocumentByFile(xmlFile, Path.Combine(folder, "letter"), "odt");
             Assert.Equal(Path.Combine(folder, "letter.pdf"), saved);
-            Assert.Contains("Customer/Invoice/Total = 12.50", File.ReadAllText(saved));
+            string document = File.ReadAllText(saved);
+            Assert.Contains("Document from template Letter.xta", document);
+            Assert.Contains("Customer/Invoice/Total = 12.50", document);
         }
 
         [Fact]

@@ -191,8 +191,8 @@ namespace NorlaLio
 
 
         /// <summary>
-        /// There is no bounds check, and the list must already be loaded by InitVar. Unlike
-        /// SetTemplateByName, this sets the DbLink template name together with the XSD data set.
+        /// There is no bounds check, and the list must already be loaded by InitVar. Besides the
+        /// XSD template and data set that SetTemplateByName sets, this sets the DbLink template name.
         /// </summary>
         public void SetTemplateByPosition(int pnPosition)
         {
@@ -200,6 +200,7 @@ namespace NorlaLio
             TemplateIndex = pnPosition;
             user.DataSetNameXsd = (TemplateList[pnPosition]).DataSetName;
             user.TemplateNameDbLink = (TemplateList[pnPosition]).Name;
+            user.TemplateNameXsd = (TemplateList[pnPosition]).Name;
 
             user.TemplateItemTypeXsd = TemplateItemType.TEMPLATE_ITEM_V4;
 
