@@ -35,6 +35,7 @@ namespace Tests
             List events = calendar.GetEventList(Day(14, 0), Day(17, 0));
             Assert.Equal(new[] { "Standup", "Review" }, Enumerable.Range(0, events.Size()).Select(i => ((GoogleEventClass)events.GetValue(i)).GetSummary()));
             Assert.Equal("standup1214", ((GoogleEventClass)events.GetValue(0)).strGoogleID);
+            Assert.Equal(new DateTime(2026, 12, 14, 9, 15, 0), ((GoogleEventClass)events.GetValue(0)).GetEnd());
             Assert.Throws<Exception>(() => calendar.SetCalendarID("unknown@example.org"));
         }
 
@@ -51,20 +52,21 @@ namespace Tests
         {
             calendar.SetCalendarID("team@example.org");
             GoogleEventClass meeting = new GoogleEventClass();
-            meeting.SetStart(Day(18, 10));
+            meeting.SetStart(Day(18, 10).AddMinutes(30));
             meeting.SetEnd(Day(18, 11));
             meeting.SetSummary("Planning 2027");
             string id = new GoogleEventClass(calendar.InsertEvent(meeting)).strGoogleID;
 
             GoogleEventClass found = calendar.GetEvent(id);
             Assert.Equal("Planning 2027", found.GetSummary());
-            Assert.Equal(Day(18, 10), found.GetStart());
+            Assert.Equal(Day(18, 10).AddMinutes(30), found.GetStart());
             Assert.Equal(1, calendar.GetEventList(Day(18, 0), Day(19, 0)).Size());
 
             Assert.Null(calendar.DeleteEvent(id));
             Assert.False(calendar.RequestError);
             Assert.Null(calendar.GetEvent(id));
             Assert.True(calendar.RequestError);
+            Assert.Equal(0, calendar.GetEventList(Day(18, 0), Day(19, 0)).Size());
         }
 
         [Fact]

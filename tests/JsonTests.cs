@@ -23,6 +23,16 @@ namespace Tests
         }
 
         [Fact]
+        public void KeepsColonsAndCommasInValuesAndReadsAnEmptyArray()
+        {
+            JsonDocumentClass doc = new JsonDocumentClass();
+            doc.Load("{\n  \"dateTime\": \"2026-12-14T09:15:00+01:00\",\n  \"note\": \"one, two\",\n  \"items\": []\n}\n");
+
+            Assert.Equal("{\"dateTime\": \"2026-12-14T09:15:00+01:00\", \"note\": \"one, two\", \"items\" : []}", doc.ToJson());
+            Assert.Empty(((JsonArrayClass)doc.GetFirstElement("items")).Elements);
+        }
+
+        [Fact]
         public void FindsElementsByName()
         {
             JsonDocumentClass doc = new JsonDocumentClass();
@@ -73,8 +83,9 @@ namespace Tests
         {
             Assert.Equal("TEXT", new JsonValueClass("a", null, null).strTypeOfValue);
             Assert.Equal("", new JsonValueClass("a", null, null).strValue);
-            Assert.Equal("TEXT", new JsonValueClass("a", "\"x\"", null).strTypeOfValue);
             Assert.Equal("LOGICAL", new JsonValueClass("a", "TRUE", null).strTypeOfValue);
+            Assert.Equal("\"qty\": 3", new JsonValueClass("qty", "3", null).ToJson());
+            Assert.Equal("\"id\": \"A-17\"", new JsonValueClass("id", "\"A-17\"", null).ToJson());
 
             JsonValueClass value = new JsonValueClass("n", "1", "NUMERIC", null);
             value.SetValue("yes", "TEXT");

@@ -62,7 +62,7 @@ namespace NorlaLio.JsonClass
         {
             // Token parser: the text is split on commas and newlines only, so it expects one key
             // or brace per line. A comma inside a string value splits it; the value branch joins
-            // those pieces back.
+            // those pieces back and stores the joined value.
             String[] jsonParser = pstrJson.Split(new char[] { ',', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
             Elements.Clear();
@@ -95,17 +95,21 @@ namespace NorlaLio.JsonClass
                 }
                 else
                 {
-                    // Splits at every colon, so a value that holds a colon, such as a time, keeps
-                    // only its part before the first colon.
-                    String[] strElement = pJsonParser[piIndex].Split(':');
+                    // Splits at the first colon only, so a value that holds a colon, such as a
+                    // time, stays whole.
+                    String[] strElement = pJsonParser[piIndex].Split(new char[] { ':' }, 2);
 
-                    if (piIndex < pJsonParser.Length - 1 && strElement[1].Trim() == "[")
+                    if (piIndex < pJsonParser.Length - 1 && (strElement[1].Trim() == "[" || strElement[1].Trim() == "[]"))
                     {
                         JsonArrayClass listClass = new JsonArrayClass(strElement[0].Replace("\"", ""), pParent);
 
-                        piIndex++; //déplace sur l'élément suivant
-                        for (; piIndex < pJsonParser.Length - 1 && pJsonParser[piIndex].Trim() != "]"; piIndex++)
-                            piIndex = JsonConstrutor(pJsonParser, piIndex, listClass.Elements, listClass);
+                        // "[]" on one line is an empty array, with no tokens of its own after it.
+                        if (strElement[1].Trim() == "[")
+                        {
+                            piIndex++; //déplace sur l'élément suivant
+                            for (; piIndex < pJsonParser.Length - 1 && pJsonParser[piIndex].Trim() != "]"; piIndex++)
+                                piIndex = JsonConstrutor(pJsonParser, piIndex, listClass.Elements, listClass);
+                        }
 
                         pList.Add(listClass);
                     }
@@ -126,8 +130,8 @@ namespace NorlaLio.JsonClass
                             String line = strElement[1].Trim();
 
                             // Joins the following tokens while they are neither a new key nor a
-                            // closing bracket. For example "a, b" rebuilds as "a,b" with the
-                            // commas put back.
+                            // closing bracket. For example "a, b" is rebuilt as "a, b", with the
+                            // comma put back.
                             while (piIndex + 1 < pJsonParser.Length - 1 && !pJsonParser[piIndex + 1].Contains("\":") && pJsonParser[piIndex + 1].Trim() != "}" && pJsonParser[piIndex + 1].Trim() != "]")
                             {
                                 piIndex++;
@@ -136,8 +140,8 @@ namespace NorlaLio.JsonClass
 
                             String strType;
                             // The type comes from the joined line: quoted means TEXT, true/false
-                            // means LOGICAL, anything else NUMERIC. The stored value is taken from
-                            // strElement[1] only, with quotes removed.
+                            // means LOGICAL, anything else NUMERIC. The joined line is stored, with
+                            // quotes removed.
                             if (line[0] == '"' && line[line.Length - 1] == '"') strType = "TEXT";
                             else
                             {
@@ -145,7 +149,7 @@ namespace NorlaLio.JsonClass
                                 else strType = "NUMERIC";
                             }
 
-                            JsonValueClass classValue = new JsonValueClass(strElement[0].Trim().Replace("\"", ""), strElement[1].Trim().Replace("\"", ""), strType, pParent);
+                            JsonValueClass classValue = new JsonValueClass(strElement[0].Trim().Replace("\"", ""), line.Replace("\"", ""), strType, pParent);
 
                             pList.Add(classValue);
                         }

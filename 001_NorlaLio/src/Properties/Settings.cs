@@ -136,7 +136,7 @@ namespace NorlaLio.JsonClass {
             }
             else if (pstrValue[0] == '"' && pstrValue[pstrValue.Length - 1] == '"')
             {
-                strValue = pstrValue;
+                strValue = pstrValue.Trim('"');
                 strTypeOfValue = "TEXT";
             }
             else if (pstrValue.ToUpper() == "TRUE" || pstrValue.ToUpper() == "FALSE") 
@@ -144,6 +144,7 @@ namespace NorlaLio.JsonClass {
                 strValue = pstrValue;
                 strTypeOfValue = "LOGICAL";
             }
+            else strTypeOfValue = "NUMERIC";
         }
 
         // Constructor: @strTypeOfValue is manual passed
