@@ -249,10 +249,9 @@ def main():
     subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-keyout", key, "-out", pem, "-days", "30",
                     "-subj", "/CN=localhost", "-addext", "subjectAltName=DNS:localhost"], check=True, capture_output=True)
     subprocess.run(["openssl", "x509", "-in", pem, "-outform", "der", "-out", args.cert], check=True)
-    # The client forces TLS 1.0, which OpenSSL only allows at security level 0.
+    # As a current server: TLS 1.2 or newer.
     context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
-    context.minimum_version = ssl.TLSVersion.TLSv1
-    context.set_ciphers("DEFAULT:@SECLEVEL=0")
+    context.minimum_version = ssl.TLSVersion.TLSv1_2
     context.load_cert_chain(pem, key)
     server = Server(("127.0.0.1", args.port), data, args.user, args.password)
     server.socket = context.wrap_socket(server.socket, server_side=True)

@@ -80,10 +80,12 @@ namespace Tests
             Assert.Equal(new[] { "Office", "Warehouse" }, JArray.Parse(services.GetPrintersAsJSON()).Select(p => (string)p));
             Assert.Contains("<Printer>Warehouse</Printer>", services.GetPrintersAsXML());
 
+            // fr_BE has an empty description, which the server writes as an empty element.
             List<Language> languages = services.GetLanguages();
-            Assert.Equal(new[] { "nl_BE", "en_US" }, languages.Select(l => l.Code));
-            Assert.Equal(new[] { true, false }, languages.Select(l => l.Default));
-            Assert.Equal(new[] { true, false }, JArray.Parse(services.GetLanguagesAsJSON()).Select(l => (bool)l["Default"]));
+            Assert.Equal(new[] { "nl_BE", "fr_BE", "en_US" }, languages.Select(l => l.Code));
+            Assert.Equal(new[] { true, false, false }, languages.Select(l => l.Default));
+            Assert.Equal("", languages[1].Description);
+            Assert.Equal(new[] { true, false, false }, JArray.Parse(services.GetLanguagesAsJSON()).Select(l => (bool)l["Default"]));
             Assert.Contains("<Default>true</Default>", services.GetLanguagesAsXML());
         }
 
@@ -113,7 +115,9 @@ namespace Tests
             Assert.True(info.IsFinished);
             Assert.Equal("/out/letter.docx", info.FileLocation);
             Assert.Equal("application/vnd.openxmlformats-officedocument.wordprocessingml.document", info.FileExtension);
-            Assert.True(services.IsDocumentFinished(info.RequestId));
+            // Each check gives its connection back, so a third one in a row still gets through.
+            for (int check = 0; check < 3; check++)
+                Assert.True(services.IsDocumentFinished(info.RequestId));
 
             using (StreamReader reader = new StreamReader(services.RetrieveDocumentAsStream(info.RequestId)))
             {
@@ -147,6 +151,14 @@ namespace Tests
 
             Assert.True((bool)JObject.Parse(services.CreateDocumentByXMLDataAsJSON(query, data))["IsFinished"]);
             Assert.Contains("<FileLocation>/out/invoice.pdf</FileLocation>", services.CreateDocumentByXMLDataAsXML(query, data));
+        }
+
+        [Fact]
+        public void TrustsTheAdditionalCertificateForItsOwnRequestsOnly()
+        {
+            Assert.Contains("Office", services.GetPrinters());
+            using (WebClient other = new WebClient { Credentials = new NetworkCredential(Servers.DocUser, Servers.DocPassword) })
+                Assert.Throws<WebException>(() => other.DownloadString(Servers.DocServerUrl + "getPrinterNames"));
         }
 
         [Fact]

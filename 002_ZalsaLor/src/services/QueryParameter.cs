@@ -46,10 +46,9 @@ namespace ZalsaLor.services
                 // Name and value are joined raw, with no URL encoding, so '&', '=' or spaces in a
                 // value pass through unchanged.
                 String queryParameterString = _parameterName + "=" + _parameterValue;
-                // Getting bytes from default system encoding which has been used to create URL
-                Byte[] queryParameterBytes = Encoding.Default.GetBytes(queryParameterString);
-                // Bytes from the system ANSI code page are decoded as UTF-8; for non-ASCII text
-                // the two differ and the characters can change.
+                // Encoded and decoded with the same character set, so non-ASCII text comes back as
+                // it was given.
+                Byte[] queryParameterBytes = Constants.Charset.GetBytes(queryParameterString);
                 return Constants.Charset.GetString(queryParameterBytes);
             }
         }

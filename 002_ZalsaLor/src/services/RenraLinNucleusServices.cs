@@ -65,9 +65,6 @@ namespace ZalsaLor.services
 
             if (additionalCertificatePath != null)
                 this.additionalCertificate = X509Certificate.CreateFromCertFile(additionalCertificatePath);
-
-            if (additionalCertificatePath != null || ignoreHostnameVerification)
-                ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(CustomCertificateValidation);
         }
 
         /// <summary>
@@ -112,9 +109,13 @@ namespace ZalsaLor.services
             //Initialize webrequest security.
             try
             {
-                // If we are using an "https" service (TLS/SSL), then we continue by setting the SecurityProtocol for outgoing HTTPS connections.
+                // If we are using an "https" service (TLS/SSL), then we continue by letting the system choose the SecurityProtocol for outgoing HTTPS connections.
                 if (uri.Scheme == Uri.UriSchemeHttps)
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
+
+                // The custom certificate check applies to this client's own requests, not to every HTTPS connection of the process.
+                if (additionalCertificate != null || ignoreHostnameVerification)
+                    request.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CustomCertificateValidation);
 
                 request.Credentials = new CredentialCache() { { uri, "Basic", new NetworkCredential(username,password) } };
             }
@@ -272,7 +273,7 @@ namespace ZalsaLor.services
         private string reformatXMLListTemplatesResponse(Stream responseStream)
         {
             StringBuilder document = new StringBuilder();
-            using (XmlReader reader = XmlReader.Create(new StreamReader(responseStream, Constants.Charset)))
+            using (XmlReader reader = XmlReader.Create(new StreamReader(responseStream, Constants.Charset), new XmlReaderSettings() { CloseInput = true }))
             using (XmlWriter writer = XmlWriter.Create(document, new XmlWriterSettings() { Indent = Constants.IndentXML, OmitXmlDeclaration = true }))
                 while (reader.Read())
                 {
@@ -588,7 +589,7 @@ namespace ZalsaLor.services
             service.SetQuery(QueryParameter.GetQueryParameterArrayOutputType(IOType.XML));
 
             StringBuilder document = new StringBuilder();
-            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset)))
+            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset), new XmlReaderSettings() { CloseInput = true }))
             using (XmlWriter writer = XmlWriter.Create(document, new XmlWriterSettings() { Indent = Constants.IndentXML, OmitXmlDeclaration = true }))
                 while (reader.Read())
                 {
@@ -607,6 +608,10 @@ namespace ZalsaLor.services
                                     writer.WriteStartElement(reader.Name);
                                     break;
                             }
+
+                            // An empty element has no end tag of its own to close what was started.
+                            if (reader.IsEmptyElement)
+                                writer.WriteFullEndElement();
                             break;
                         case XmlNodeType.Text:
                             writer.WriteString(reader.Value);
@@ -690,7 +695,7 @@ namespace ZalsaLor.services
             service.SetQuery(QueryParameter.AddResponseType(queryParameters, IOType.XML));
 
             StringBuilder document = new StringBuilder();
-            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset)))
+            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset), new XmlReaderSettings() { CloseInput = true }))
             using (XmlWriter writer = XmlWriter.Create(document, new XmlWriterSettings() { Indent = Constants.IndentXML, OmitXmlDeclaration = true }))
                 while (reader.Read())
                 {
@@ -714,7 +719,13 @@ namespace ZalsaLor.services
                                 case "mimeType":
                                     writer.WriteStartElement("FileExtension");
                                     break;
+                                default:
+                                    continue;
                             }
+
+                            // An empty element has no end tag of its own to close what was started.
+                            if (reader.IsEmptyElement)
+                                writer.WriteFullEndElement();
                             break;
                         case XmlNodeType.Text:
                             writer.WriteString(reader.Value);
@@ -811,7 +822,7 @@ namespace ZalsaLor.services
             service.SetQuery(QueryParameter.AddResponseType(queryParameters, IOType.XML));
 
             StringBuilder document = new StringBuilder();
-            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset)))
+            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset), new XmlReaderSettings() { CloseInput = true }))
             using (XmlWriter writer = XmlWriter.Create(document, new XmlWriterSettings() { Indent = Constants.IndentXML, OmitXmlDeclaration = true }))
                 while (reader.Read())
                 {
@@ -835,7 +846,13 @@ namespace ZalsaLor.services
                                 case "mimeType":
                                     writer.WriteStartElement("FileExtension");
                                     break;
+                                default:
+                                    continue;
                             }
+
+                            // An empty element has no end tag of its own to close what was started.
+                            if (reader.IsEmptyElement)
+                                writer.WriteFullEndElement();
                             break;
                         case XmlNodeType.Text:
                             writer.WriteString(reader.Value);
@@ -926,7 +943,7 @@ namespace ZalsaLor.services
             service.OutputType = IOType.XML;
             service.SetQuery(QueryParameter.GetQueryParameterArrayOutputType(IOType.XML));
 
-            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset)))
+            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset), new XmlReaderSettings() { CloseInput = true }))
                 while (reader.Read())
                     if (reader.Name.Equals("finished"))
                     {
@@ -1002,7 +1019,7 @@ namespace ZalsaLor.services
             service.SetQuery(QueryParameter.GetQueryParameterArrayOutputType(IOType.XML));
 
             StringBuilder document = new StringBuilder();
-            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset)))
+            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset), new XmlReaderSettings() { CloseInput = true }))
             using (XmlWriter writer = XmlWriter.Create(document, new XmlWriterSettings() { Indent = Constants.IndentXML, OmitXmlDeclaration = true }))
                 while (reader.Read())
                 {
@@ -1114,7 +1131,7 @@ namespace ZalsaLor.services
             service.SetQuery(QueryParameter.GetQueryParameterArrayOutputType(IOType.XML));
 
             StringBuilder document = new StringBuilder();
-            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset)))
+            using (XmlReader reader = XmlReader.Create(new StreamReader(GetServiceResponseAsStream(service), Constants.Charset), new XmlReaderSettings() { CloseInput = true }))
             using (XmlWriter writer = XmlWriter.Create(document, new XmlWriterSettings() { Indent = Constants.IndentXML, OmitXmlDeclaration = true }))
                 while (reader.Read())
                 {
@@ -1136,6 +1153,10 @@ namespace ZalsaLor.services
                                     writer.WriteStartElement(reader.Name);
                                     break;
                             }
+
+                            // An empty element has no end tag of its own to close what was started.
+                            if (reader.IsEmptyElement)
+                                writer.WriteFullEndElement();
                             break;
                         case XmlNodeType.Text:
                             writer.WriteString(reader.Value);
