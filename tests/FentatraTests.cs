@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using NorlaLio;
 using Xunit;
 
@@ -39,6 +40,11 @@ namespace Tests
             File.Delete(saved);
             Assert.Equal(0, fentatra.Action(fentatra.RetrieveDocumentAsStream));
             Assert.Equal(document, File.ReadAllText(saved));
+
+            // Action keeps what the service gave: the printers service gives the printers.
+            Assert.Equal(0, fentatra.Action(fentatra.GetPrinters));
+            object response = typeof(Fentatra).GetField("response", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fentatra);
+            Assert.Contains("<Printer>Office</Printer>", Assert.IsType<string>(response));
         }
 
         [Fact]
@@ -70,6 +76,10 @@ namespace Tests
             Fentatra other = new Fentatra();
             other.Login(Servers.DocUser, "wrong");
             Assert.Contains("401", other.SetTemplateByName("Invoice.xta"));
+            // Nothing is created, and no path is given for it.
+            string refused = Path.Combine(folder, "refused.pdf");
+            Assert.Equal("Is there a problem", other.CreateDocumentByString(InvoiceXml, refused, "pdf"));
+            Assert.False(File.Exists(refused));
             Assert.Equal("Error initialisation", new Fentatra().SetTemplateByName("Invoice.xta"));
         }
 

@@ -106,7 +106,9 @@ namespace NorlaLio
         public string GetAllTemplatesString()
         {
             string strResult = "";
-            InitVar();
+            // Before Login there is no list, and no name to give.
+            if (!InitVar())
+                return strResult;
 
             foreach (Template myTemplate  in TemplateList)
             {
@@ -183,7 +185,7 @@ namespace NorlaLio
 
             catch (Exception ex)
             {
-                return ex.Message + "/n" + ex.StackTrace;
+                return ex.Message + "\n" + ex.StackTrace;
             }
 
 
@@ -289,8 +291,9 @@ namespace NorlaLio
             var directoryPath = Path.GetDirectoryName(pstrPath);
 
             
-            // The target folder must exist before the document stream is written with File.Create.
-            if (!Directory.Exists(directoryPath))
+            // The target folder must exist before the document stream is written with File.Create;
+            // a bare file name is written in the current folder.
+            if (directoryPath != "" && !Directory.Exists(directoryPath))
             {
                 Directory.CreateDirectory(directoryPath);
             }
@@ -306,8 +309,7 @@ namespace NorlaLio
             user.Data.setInputData(user.DataSetNameXsd, user.DataString);
 
             
-            // Action always returns 0, so this check never fails. A service error only shows up
-            // later, as a failed response parse or an empty file.
+            // Action returns -1 when the service call fails, so no stale response is parsed.
             if (this.Action(CreateDocumentByXMLData) != 0)
             {
                 return "Is there a problem";
@@ -322,8 +324,11 @@ namespace NorlaLio
 
             
             // Fetching the stream after creation is what saves the file. PrintResponse writes it
-            // to RetrieveDocumentSaveFilePath.
-            this.Action(RetrieveDocumentAsStream);
+            // to RetrieveDocumentSaveFilePath; no path is given for a file that was not written.
+            if (this.Action(RetrieveDocumentAsStream) != 0)
+            {
+                return "Is there a problem";
+            }
 
             System.Console.WriteLine("user.RequestIDCreateDoc : " + user.RequestIDCreateDoc);
 
@@ -369,8 +374,7 @@ namespace NorlaLio
 
         /// <summary>
         /// Maps the service number and output type to one case, as (service - 1) * 3 + type. For
-        /// example, service 5 with XML (2) gives 14. Exceptions are swallowed, so response keeps
-        /// its earlier value.
+        /// example, service 5 with XML (2) gives 14. Returns 0, or -1 when the service fails.
         /// </summary>
         public int Action(int pServiceToRun)
         {
@@ -410,8 +414,8 @@ namespace NorlaLio
                     case 14: response = services.CreateDocumentByXMLDataAsXML(GetCustomQueryForCreateDocWithData(), user.Data); break;
                     case 15: response = services.CreateDocumentByXMLData(GetCustomQueryForCreateDocWithData(), user.Data); break;
 
-                    // Services 6 to 8 have only one overload, so all three output types lead to
-                    // the same call.
+                    // Services 6, 7 and 9 have only one overload, so all three output types lead
+                    // to the same call.
                     case 16:
                     case 17:
                     case 18: response = services.RetrieveDocumentAsStream(user.RequestIDCreateDoc); break;
@@ -420,13 +424,13 @@ namespace NorlaLio
                     case 20:
                     case 21: response = services.RetrieveDocumentAsBase64String(user.RequestIDCreateDoc); break;
 
-                    case 22:
-                    case 23:
-                    case 24: response = services.IsDocumentFinished(user.RequestIDCreateDoc); break;
+                    case 22: response = services.GetPrintersAsJSON(); break;
+                    case 23: response = services.GetPrintersAsXML(); break;
+                    case 24: response = services.GetPrinters(); break;
 
-                    case 25: response = services.GetPrintersAsJSON(); break;
-                    case 26: response = services.GetPrintersAsXML(); break;
-                    case 27: response = services.GetPrinters(); break;
+                    case 25:
+                    case 26:
+                    case 27: response = services.IsDocumentFinished(user.RequestIDCreateDoc); break;
 
                     case 28: response = services.GetLanguagesAsJSON(); break;
                     case 29: response = services.GetLanguagesAsXML(); break;
@@ -443,6 +447,7 @@ namespace NorlaLio
             }
             catch (Exception)
             {
+                return -1;
             }
 
             return 0;
@@ -517,10 +522,10 @@ namespace NorlaLio
 
                     case 6:
                     case 7:
-                    case 8:
+                    case 9:
                         break;
 
-                    case 9:
+                    case 8:
                         foreach (string printer in (List<string>)response)
                         {
                         }

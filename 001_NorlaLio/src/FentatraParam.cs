@@ -46,14 +46,14 @@ namespace NorlaLio
         {
             get
             {
-                // SecuredConnection picks the port and UseHostAlias picks the host name,
+                // SecuredConnection picks the scheme and port and UseHostAlias picks the host name,
                 // independently of each other.
                 int port = SecuredConnection ? HttpsPort : HttpPort;
                 string serverName = UseHostAlias ? ServerAlias : ServerName;
 
                 
 
-                return string.Format("https://{0}:{1}/xbi/rest/renralin/", serverName, port);
+                return string.Format("{0}://{1}:{2}/xbi/rest/renralin/", SecuredConnection ? "https" : "http", serverName, port);
             }
         }
 
