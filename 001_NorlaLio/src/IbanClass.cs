@@ -294,7 +294,7 @@ namespace NorlaLio
                     return (lcIban.Length == 24);
 
                 case "CH":
-                    return (lcIban.Length == 28);
+                    return (lcIban.Length == 21);
 
                 case "TR":
                     return (lcIban.Length == 26);
@@ -309,8 +309,9 @@ namespace NorlaLio
 
 
         /// <summary>
-        /// Validates using mod 97: separators are removed, the first four characters moved to the
-        /// end, letters turned into numbers from 10 upward, and the remainder must be 1.
+        /// Validates using mod 97: the "IBAN:" prefix and separators are removed, the first four
+        /// characters moved to the end, letters turned into numbers from 10 upward, and the
+        /// remainder must be 1. Any other character makes the number invalid.
         /// </summary>
         public bool IbanCheckValid(string pcIbanNumber)
         {
@@ -320,6 +321,7 @@ namespace NorlaLio
             int lnSub0;
             int lnSub1;
 
+            pcIbanNumber = pcIbanNumber.Replace("IBAN:", "");
             pcIbanNumber = pcIbanNumber.Replace(":", "");
             pcIbanNumber = pcIbanNumber.Replace(".", "");
             pcIbanNumber = pcIbanNumber.Replace("-", "");
@@ -342,9 +344,13 @@ namespace NorlaLio
                 {
                     lnValue = (int)lChar - (int)('A') + 10;
                 }
-                else
+                else if (Char.IsDigit(lChar))
                 {
                     lnValue = (int)lChar - (int)('0');
+                }
+                else
+                {
+                    return false;
                 }
                 lcBinary.Append(lnValue);
             }
@@ -469,10 +475,10 @@ namespace NorlaLio
                 case "BE":
                     {
                         if (lcBBANNumber.Length != 12) return "";
-                        // The last two digits must be the first ten modulo 97; 00 and 97 are also
-                        // accepted.
+                        // The last two digits must be the first ten modulo 97, or 97 where that
+                        // remainder is 0.
                         lnControlKey = long.Parse(lcBBANNumber.Substring(0, 10)) % 97;
-                        if (lnControlKey == long.Parse(lcBBANNumber.Substring(10, 2)) || long.Parse(lcBBANNumber.Substring(10, 2)) == 0 || long.Parse(lcBBANNumber.Substring(10, 2)) == 97)
+                        if (lnControlKey == long.Parse(lcBBANNumber.Substring(10, 2)) || (lnControlKey == 0 && long.Parse(lcBBANNumber.Substring(10, 2)) == 97))
                         {
                             // "111400" is BE as 11 and 14 followed by 00, so the check digits are
                             // 98 minus the remainder of account number plus that, padded to two
