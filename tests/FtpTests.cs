@@ -54,13 +54,20 @@ namespace Tests
             ftp.Upload(remote + "/year/month/report.txt", LocalFile("report.txt", "report"));
             Assert.Equal("report", File.ReadAllText(OnServer(remote + "/year/month/report.txt")));
             Assert.Equal("", ftp.GetErrorInfo());
+
+            // A directory on the path that exists but is empty is taken as it is.
+            ftp.CreateDirectory(remote + "/empty");
+            ftp.Upload(remote + "/empty/note.txt", LocalFile("note.txt", "note"));
+            Assert.Equal("note", File.ReadAllText(OnServer(remote + "/empty/note.txt")));
+            Assert.Equal("", ftp.GetErrorInfo());
         }
 
         [Fact]
         public void UploadsAListOfFilesOnSeveralThreads()
         {
             ftp.Init("127.0.0.1:" + Servers.FtpPort, Servers.FtpUser, Servers.FtpPassword, true);
-            ftp.CreatePath(remote + "/bulk/");
+            // The workers create the missing folder; none of them fails on it.
+            ftp.bAutoCreateDirectory = true;
             for (int i = 0; i < 6; i++)
                 ftp.SetNewFileToUpload(remote + "/bulk/f" + i + ".txt", LocalFile("f" + i + ".txt", "file " + i));
             ftp.SetNewFileToUpload(remote + "/bulk/missing.txt", Path.Combine(local, "missing.txt"));

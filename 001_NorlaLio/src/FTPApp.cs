@@ -104,12 +104,11 @@ namespace NorlaLio
         }
 
         /// <summary>
-        /// Called from several worker threads at once without a lock, so the count can come out
-        /// lower than the files actually done.
+        /// Called from several worker threads at once, so the count is raised atomically.
         /// </summary>
         internal void IncrementUploadAchievement()
         {
-            _intUploadAchievement++;
+            Interlocked.Increment(ref _intUploadAchievement);
         }
 
         /// <summary>
@@ -144,10 +143,12 @@ namespace NorlaLio
         }
 
         /// <summary>
-        /// Requires UploadFilesList to have run first, since FTPProcessing is created only there.
+        /// Aborts the workers that UploadFilesList started, if any.
         /// </summary>
         public void Abort()
         {
+            if (FTPProcessing == null)
+                return;
             foreach (Thread iThread in FTPProcessing)
             {
                 iThread.Abort();
@@ -331,6 +332,7 @@ namespace NorlaLio
             catch (Exception ex)
             {
                 this.LastError = ex;
+                if (sStream != null) sStream.Close();
             }
         }
 
@@ -378,6 +380,7 @@ namespace NorlaLio
             catch (Exception ex)
             {
                 this.LastError = ex;
+                if (sStream != null) sStream.Close();
             }
         }
 
@@ -490,7 +493,8 @@ namespace NorlaLio
 
         /// <summary>
         /// Returns the server's name listing split on '|', or null when the request fails; since
-        /// each line gets a trailing '|', the array ends with an empty entry.
+        /// each line gets a trailing '|', the array ends with an empty entry (an empty directory
+        /// gives just that entry).
         /// </summary>
         public string[] ListDirectory(string pstrDirectory)
         {
@@ -509,7 +513,7 @@ namespace NorlaLio
 
                         StreamReader sr = new StreamReader(sStream);
 
-                        string strList = null;
+                        string strList = "";
                         try
                         {
                             while (sr.Peek() != -1)
@@ -531,8 +535,8 @@ namespace NorlaLio
 
                         try
                         {
-                            // An empty listing leaves strList null; the Split then throws and the
-                            // result stays null.
+                            // An empty listing gives a single empty entry, not null, so the
+                            // directory still counts as existing.
                             Result = strList.Split("|".ToCharArray());
                         }
                         catch (Exception ex)
@@ -566,6 +570,8 @@ namespace NorlaLio
 
 			foreach (FTPThreadClass iThread in FTPThreadList)
 			{
+				// A worker may be adding to its list meanwhile: it locks the list to do so.
+				lock (iThread.ErrorList)
 				foreach (string iErrorMessage in iThread.ErrorList)
 				{
 					oBuilder.Append(iErrorMessage + "\n");
@@ -617,7 +623,8 @@ internal class FTPThreadClass
     /// </summary>
     public void Processing()
     {
-        ErrorList.Clear();
+        lock (ErrorList)
+            ErrorList.Clear();
         foreach (string[] iFile in UploadFileList)
         {
             Upload(iFile[0], iFile[1]);
@@ -648,7 +655,10 @@ internal class FTPThreadClass
 
                 if (this.Parent.bAutoCreateDirectory)
                 {
-                    this.Parent.CreatePath(pstrRemoteFile);
+                    // One worker at a time creates what is missing, so two never race for the
+                    // same directory.
+                    lock (this.Parent)
+                        this.Parent.CreatePath(pstrRemoteFile);
                 }
 
                 FTPRequest = this.Parent.InitFTPRequest(pstrRemoteFile, true);
@@ -681,7 +691,8 @@ internal class FTPThreadClass
                     iExecutionNumber++;
                     if (iExecutionNumber >= 3)
                     {
-                        this.ErrorList.Add(pstrLocalFile + " : " + ex.Message);
+                        lock (ErrorList)
+                            this.ErrorList.Add(pstrLocalFile + " : " + ex.Message);
                     }
                     iFile.Close();
                     sStream.Close();
@@ -691,11 +702,13 @@ internal class FTPThreadClass
             }
             catch (Exception ex)
             {
+                if (sStream != null) sStream.Close();
                 bIsComplete = false;
                 iExecutionNumber++;
                 if (iExecutionNumber >= 3)
                 {
-                    ErrorList.Add(pstrLocalFile + " ==> " + Parent.strHost + pstrRemoteFile + " \n\n " + ex.Message);
+                    lock (ErrorList)
+                        ErrorList.Add(pstrLocalFile + " ==> " + Parent.strHost + pstrRemoteFile + " \n\n " + ex.Message);
                 }
             }
         }
