@@ -118,7 +118,7 @@ namespace Net.Sf.Pkcs11
         }
     }
 
-    public class Session
+    public class Session : IDisposable
     {
         private readonly ISession session;
 
@@ -154,6 +154,12 @@ namespace Net.Sf.Pkcs11
         public void FindObjectsFinal()
         {
             session.FindObjectsFinal();
+        }
+
+        // Closes the session on the token.
+        public void Dispose()
+        {
+            session.Dispose();
         }
     }
 }

@@ -35,6 +35,16 @@ namespace Tests
         }
 
         [Fact]
+        public void AFailedReadDoesNotSpoilTheNextOne()
+        {
+            eid.Init(SoftHsmModule);
+            Assert.Equal("", eid.GetData(null));
+            Assert.NotNull(eid.LastException);
+            Assert.Equal("Peeters", eid.GetData("surname"));
+            eid.Dispose();
+        }
+
+        [Fact]
         public void AModuleWithoutACardLeavesTheFieldsEmpty()
         {
             eid.Init(Servers.EidModuleWithoutCard);
@@ -42,6 +52,11 @@ namespace Tests
             Assert.Equal("", eid.Name);
             Assert.Equal("", eid.FirstName);
             Assert.Null(eid.Picture);
+
+            // With no photo to write, no file is made.
+            string photo = Path.Combine(Servers.NewFolder(), "photo.jpg");
+            eid.GetPicture(photo);
+            Assert.False(File.Exists(photo));
         }
 
         [Fact]
@@ -83,6 +98,8 @@ namespace Tests
             ScaleClass scale = new ScaleClass { Com_Port = Path.Combine(Servers.Work, "no-such-port") };
             Assert.Equal(-1, scale.Com_Init());
             Assert.Contains("no-such-port", scale.Status);
+            // A second call tries the port again, and fails again.
+            Assert.Equal(-1, scale.Com_Init());
         }
     }
 }

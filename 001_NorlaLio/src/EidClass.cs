@@ -40,8 +40,8 @@ namespace NorlaLio
         public void Init(String pstrFileName)
         {
             mFileName = pstrFileName;
-            // Init replaces the module reference without disposing a module that is already
-            // loaded.
+            // A module that is already loaded is released before the new one is loaded.
+            Dispose();
             m = Module.GetInstance(mFileName);
         }
         public void Dispose()
@@ -76,9 +76,8 @@ namespace NorlaLio
             Picture = GetFile("PHOTO_FILE");
 
             // Each field read reloads the module if it is null; disposing here frees the reader
-            // after the whole batch is read.
-            m.Dispose();
-            m = null;
+            // after the whole batch is read (a failed read may have released it already).
+            Dispose();
             strValue = "";
 
             // Always returns an empty string; the results go into the public fields.
@@ -130,6 +129,7 @@ namespace NorlaLio
                     }
 
                     sess.FindObjectsFinal();
+                    sess.Dispose();
                 }
                 else
                 {
@@ -139,9 +139,9 @@ namespace NorlaLio
             catch (Exception e)
             {
                 // Failures are stored, not thrown, and the result stays empty. The module is
-                // disposed but not set to null, so later calls reuse the disposed instance.
+                // released, so the next call loads it again.
                 LastException = e;
-                m.Dispose();
+                Dispose();
             }
 
             return strValue;
@@ -177,6 +177,7 @@ namespace NorlaLio
                         Value = d.Value.Value;
                     }
                     sess.FindObjectsFinal();
+                    sess.Dispose();
                 }
                 else
                 {
@@ -186,7 +187,7 @@ namespace NorlaLio
             catch (Exception e)
             {
                 LastException = e;
-                m.Dispose();
+                Dispose();
             }
             return Value;
         }
@@ -197,11 +198,14 @@ namespace NorlaLio
             return strValue;
         }
         /// <summary>
-        /// Overwrites any existing file at pcFileName with the raw photo bytes.
+        /// Overwrites any existing file at pcFileName with the raw photo bytes; with no card or
+        /// no photo nothing is written.
         /// </summary>
         public void GetPicture(String pcFileName)
         {
             Picture = GetFile("PHOTO_FILE");
+            if (Picture == null)
+                return;
             FileStream f = new FileStream(pcFileName, FileMode.Create);
             BinaryWriter iop = new BinaryWriter(f);
             iop.Write(Picture);

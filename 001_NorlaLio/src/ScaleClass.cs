@@ -39,6 +39,8 @@ namespace NorlaLio
 				catch (Exception e)
 				{
 					Status = " (" + e.Message + ")\n Portname : " + sp.PortName + ", Parity : " + sp.Parity + ", Stop bit : " + sp.StopBits + ", Data bits " + sp.DataBits;
+					// The port that did not open is dropped, so the next call tries again.
+					sp = null;
 					return -1;
 				}
 			}
