@@ -36,6 +36,12 @@ namespace Tests
 
             Assert.Equal("", mail.Send());
             Assert.Equal(2, Received(subject).Length);
+
+            // The next message releases the last one's attachment file.
+            Assert.Equal("", mail.SetMessage(subject + " bis", "No attachment.", "bob@example.org", "alice@example.org", false, null));
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
         }
 
         [Fact]

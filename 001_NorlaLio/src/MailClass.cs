@@ -75,6 +75,13 @@ namespace NorlaLio
             try
             {
 
+                // The message built last time is released with its attachment files (Mono's
+                // MailMessage.Dispose leaves those open).
+                if (Msg != null)
+                {
+                    Msg.Attachments.Dispose();
+                    Msg.Dispose();
+                }
                 Msg = new MailMessage();
 
                 Msg.Body = pstrBody.ToString();
