@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using NorlaLio.JsonClass;
 using Xunit;
@@ -30,6 +31,13 @@ namespace Tests
 
             Assert.Equal("{\"dateTime\": \"2026-12-14T09:15:00+01:00\", \"note\": \"one, two\", \"items\" : []}", doc.ToJson());
             Assert.Empty(((JsonArrayClass)doc.GetFirstElement("items")).Elements);
+        }
+
+        [Fact]
+        public void ALineThatCannotBeReadIsAnError()
+        {
+            // "note" has nothing after its colon: the caller is told, rather than given the part before it.
+            Assert.Throws<FormatException>(() => new JsonDocumentClass().Load("{\n  \"name\": \"Alice\",\n  \"note\":\n}\n"));
         }
 
         [Fact]
@@ -86,6 +94,7 @@ namespace Tests
             Assert.Equal("LOGICAL", new JsonValueClass("a", "TRUE", null).strTypeOfValue);
             Assert.Equal("\"qty\": 3", new JsonValueClass("qty", "3", null).ToJson());
             Assert.Equal("\"id\": \"A-17\"", new JsonValueClass("id", "\"A-17\"", null).ToJson());
+            Assert.Equal("\"q\": \"say \\\"hi\\\"\"", new JsonValueClass("q", "say \"hi\"", "TEXT", null).ToJson());
 
             JsonValueClass value = new JsonValueClass("n", "1", "NUMERIC", null);
             value.SetValue("yes", "TEXT");

@@ -77,7 +77,8 @@ namespace NorlaLio.JsonClass
 
         /// <summary>
         /// Parses the node that starts at piIndex into pList and returns the index of its last
-        /// token. On any exception it returns the token count, which stops every enclosing loop.
+        /// token. A line it can't read, with no colon or nothing after it, throws a
+        /// FormatException naming that line.
         /// </summary>
         private int JsonConstrutor(String[] pJsonParser, int piIndex, List<JsonElementClass> pList, JsonElementClass pParent)
         {
@@ -158,9 +159,10 @@ namespace NorlaLio.JsonClass
 
                 return piIndex;
             }
-            catch (Exception) { }
-
-            return pJsonParser.Length;
+            catch (IndexOutOfRangeException e)
+            {
+                throw new FormatException("The JSON line can't be read: " + pJsonParser[piIndex].Trim(), e);
+            }
         }
     }
 }

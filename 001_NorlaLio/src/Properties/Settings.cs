@@ -107,7 +107,7 @@ namespace NorlaLio {
 
         public List SearchAllValue(object poValue)
         {
-            return new List { Value = Value.FindAll(oVal => oVal == poValue) };
+            return new List { Value = Value.FindAll(oVal => Equals(oVal, poValue)) };
         }
     }
 }
@@ -170,7 +170,8 @@ namespace NorlaLio.JsonClass {
                     lcJson += " " + strValue;
                     break;
                 case "TEXT":
-                    lcJson += " \"" + strValue + "\"";
+                    // A quote in the text is escaped; text read by Load holds none.
+                    lcJson += " \"" + strValue.Replace("\"", "\\\"") + "\"";
                     break;
                 default: break;
             }
