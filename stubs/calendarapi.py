@@ -1,8 +1,9 @@
 #!/usr/bin/env python3
 """Stand-in for the calendar API (v3) that NorlaLio.GoogleClass calls; the real one can't be had here. Sign-in is
 not rebuilt: requests must carry the API key (?key=) and the bearer token given on the command line, or get 401.
-Calendars and events live in memory, seeded from calendar.json. JSON is written one key per line. Plain HTTP on
-127.0.0.1 under /calendar/v3/. Standard library only.
+Calendars and events live in memory, seeded from calendar.json. JSON is written one key per line, in UTF-8. An
+all-day event has a date where others have a dateTime. Plain HTTP on 127.0.0.1 under /calendar/v3/. Standard
+library only.
 
     python3 calendarapi.py --port 8090 --key KEY --token TOKEN
 """
@@ -17,12 +18,17 @@ def moment(text):
     return datetime.datetime.fromisoformat(text)
 
 
+def edge(value):
+    """An event's start or end: its dateTime, or an all-day event's date from midnight UTC."""
+    return moment(value["dateTime"] if "dateTime" in value else value["date"] + "T00:00:00+00:00")
+
+
 class Handler(BaseHTTPRequestHandler):
     def log_message(self, fmt, *args):
         pass
 
     def answer(self, status, value=None):
-        body = b"" if value is None else json.dumps(value, indent=2).encode("utf-8")
+        body = b"" if value is None else json.dumps(value, indent=2, ensure_ascii=False).encode("utf-8")
         self.send_response(status)
         if body:
             self.send_header("Content-Type", "application/json; charset=UTF-8")
@@ -64,7 +70,7 @@ class Handler(BaseHTTPRequestHandler):
         if len(parts) == 3 and parts[2] == "events" and method == "GET":
             low, high = moment(query["timeMin"]), moment(query["timeMax"])
             items = [e for e in calendar["events"].values()
-                     if moment(e["start"]["dateTime"]) < high and moment(e["end"]["dateTime"]) > low]
+                     if edge(e["start"]) < high and edge(e["end"]) > low]
             return 200, {"kind": "calendar#events", "summary": calendar["summary"], "items": items}
         if len(parts) == 3 and parts[2] == "events" and method == "POST":
             event = json.loads(body.decode("utf-8"))

@@ -31,11 +31,13 @@ namespace Tests
             calendar.SetCalendarID("");
             Assert.Equal("Alice Peeters", ((NorlaLio.JsonClass.JsonValueClass)calendar.GetFirstField("summary")).strValue);
 
-            // The range's times are sent with a +02:00 offset, and the seeded events are at +01:00.
+            // The range's times are sent with the local offset (tests/run.sh sets Europe/Brussels), as the seeded events are.
             List events = calendar.GetEventList(Day(14, 0), Day(17, 0));
             Assert.Equal(new[] { "Standup", "Review" }, Enumerable.Range(0, events.Size()).Select(i => ((GoogleEventClass)events.GetValue(i)).GetSummary()));
             Assert.Equal("standup1214", ((GoogleEventClass)events.GetValue(0)).strGoogleID);
             Assert.Equal(new DateTime(2026, 12, 14, 9, 15, 0), ((GoogleEventClass)events.GetValue(0)).GetEnd());
+            // An all-day event has a date and no time: it starts at midnight.
+            Assert.Equal(Day(24, 0), calendar.GetEvent("holiday1224").GetStart());
             Assert.Throws<Exception>(() => calendar.SetCalendarID("unknown@example.org"));
         }
 
@@ -54,11 +56,11 @@ namespace Tests
             GoogleEventClass meeting = new GoogleEventClass();
             meeting.SetStart(Day(18, 10).AddMinutes(30));
             meeting.SetEnd(Day(18, 11));
-            meeting.SetSummary("Planning 2027");
+            meeting.SetSummary("Réunion 2027");
             string id = new GoogleEventClass(calendar.InsertEvent(meeting)).strGoogleID;
 
             GoogleEventClass found = calendar.GetEvent(id);
-            Assert.Equal("Planning 2027", found.GetSummary());
+            Assert.Equal("Réunion 2027", found.GetSummary());
             Assert.Equal(Day(18, 10).AddMinutes(30), found.GetStart());
             Assert.Equal(1, calendar.GetEventList(Day(18, 0), Day(19, 0)).Size());
 
@@ -96,7 +98,7 @@ namespace Tests
             Assert.Equal(new DateTime(2026, 12, 18, 9, 5, 3), meeting.GetStart());
             Assert.Equal(new DateTime(2026, 12, 18, 11, 30, 0), meeting.GetEnd());
             Assert.Equal("Planning 2027", meeting.GetSummary());
-            Assert.Equal("{\"end\": {\"dateTime\": \"2026-12-18T11:30:00+02:00\"}, \"start\": {\"dateTime\": \"2026-12-18T09:05:03+02:00\"}, "
+            Assert.Equal("{\"end\": {\"dateTime\": \"2026-12-18T11:30:00+01:00\"}, \"start\": {\"dateTime\": \"2026-12-18T09:05:03+01:00\"}, "
                 + "\"summary\": \"Planning 2027\", \"location\": \"Gent\", \"description\": \"Next year\"}", meeting.Commit().ToJson());
             Assert.Equal(new DateTime(1, 1, 1), new GoogleEventClass().GetStart());
         }
@@ -104,9 +106,12 @@ namespace Tests
         [Fact]
         public void ConvertsDatesToAndFromTheApiFormat()
         {
-            Assert.Equal("2026-01-02T03:04:05+02:00", GoogleRequestClass.ConvertToGoogleUrlDateFormat(new DateTime(2026, 1, 2, 3, 4, 5)));
-            Assert.Equal("2026-11-12T13:14:15+02:00", GoogleRequestClass.ConvertToGoogleUrlDateFormat(new DateTime(2026, 11, 12, 13, 14, 15)));
+            // The local offset on that date: winter and summer time in Brussels.
+            Assert.Equal("2026-01-02T03:04:05+01:00", GoogleRequestClass.ConvertToGoogleUrlDateFormat(new DateTime(2026, 1, 2, 3, 4, 5)));
+            Assert.Equal("2026-07-12T13:14:15+02:00", GoogleRequestClass.ConvertToGoogleUrlDateFormat(new DateTime(2026, 7, 12, 13, 14, 15)));
             Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), GoogleRequestClass.ConvertGoogleDateFormatToDateTime("2026-01-02T03:04:05+01:00"));
+            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), GoogleRequestClass.ConvertGoogleDateFormatToDateTime("2026-01-02T03:04:05Z"));
+            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), GoogleRequestClass.ConvertGoogleDateFormatToDateTime("2026-01-02T03:04:05-05:00"));
             Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 0), GoogleRequestClass.ConvertGoogleDateFormatToDateTime("2026-01-02T03:04"));
             Assert.Equal(new DateTime(2026, 1, 2, 3, 0, 0), GoogleRequestClass.ConvertGoogleDateFormatToDateTime("2026-01-02T03"));
         }

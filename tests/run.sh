@@ -11,6 +11,9 @@ cleanup() {
 }
 trap cleanup EXIT
 
+# The host's time zone, that of the seeded calendar: the calendar client writes times with its offset.
+export TZ=Europe/Brussels
+
 # RichTextBox (RTF) needs an X display under Mono.
 Xvfb :97 -nolisten tcp >"$TEST_WORK/xvfb.log" 2>&1 & pids+=($!)
 export DISPLAY=:97

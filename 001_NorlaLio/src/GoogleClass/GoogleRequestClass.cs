@@ -146,9 +146,8 @@ namespace NorlaLio.GoogleClass
                     writeStream.Close();
                 }
 
-                // The response is decoded as Windows-1252, not UTF-8, so non-ASCII characters in a
-                // UTF-8 reply come out as mojibake.
-                System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(1252);
+                // The API replies in UTF-8.
+                System.Text.Encoding encoding = System.Text.Encoding.UTF8;
                 using (StreamReader loResponseStream = new
                     StreamReader(request.GetResponse().GetResponseStream(), encoding))
                     return loResponseStream.ReadToEnd();
@@ -182,8 +181,9 @@ namespace NorlaLio.GoogleClass
             if (pDate.Minute < 10) strDate += "0" + pDate.Minute + ":";
             else strDate += pDate.Minute + ":";
 
-            if (pDate.Second < 10) strDate += "0" + pDate.Second + "+02:00";
-            else strDate += pDate.Second + "+02:00";
+            // The offset is the local time zone's on that date, summer or winter time.
+            if (pDate.Second < 10) strDate += "0" + pDate.Second + pDate.ToString("zzz");
+            else strDate += pDate.Second + pDate.ToString("zzz");
 
             return strDate;
         }
@@ -195,12 +195,12 @@ namespace NorlaLio.GoogleClass
 
         public static DateTime ConvertGoogleDateFormatToDateTime(String pstrGoogleDate)
         {
-            // Input must contain a 'T', or googleDate[1] throws. Only a '+' offset is removed from
-            // the time; a "Z" or '-' offset makes int.Parse throw.
+            // A date with no 'T' (an all-day event's) is midnight. A '+', '-' or "Z" offset is
+            // removed from the time.
             String[] googleDate = pstrGoogleDate.Split('T');
 
             String[] date = googleDate[0].Split('-');
-            String[] time = googleDate[1].Split('+')[0].Split(':');
+            String[] time = googleDate.Length > 1 ? googleDate[1].Split('+', '-', 'Z')[0].Split(':') : new String[0];
 
             int iYear = int.Parse(date[0]);
             int iMonth = int.Parse(date[1]);

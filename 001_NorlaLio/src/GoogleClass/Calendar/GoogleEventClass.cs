@@ -57,7 +57,9 @@ namespace NorlaLio.GoogleClass.Calendar
                 {
                     JsonElementClass dateTimeElement = ((JsonListClass)element).GetFirstElement("dateTime");
 
-                    // Throws when the field has no "dateTime" child, for example all-day events.
+                    // An all-day event has a "date" child instead of "dateTime".
+                    if (dateTimeElement == null)
+                        dateTimeElement = ((JsonListClass)element).GetFirstElement("date");
                     return ConvertGoogleDateFormatToDateTime(((JsonValueClass)dateTimeElement).strValue);
                 }
             }
