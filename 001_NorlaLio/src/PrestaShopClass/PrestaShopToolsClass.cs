@@ -18,7 +18,7 @@ namespace NorlaLio.PrestaShopClass
 
 			request.ContentType = "multipart/form-data; boundary=" + boundary;
 
-			byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
+			byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
 			string formdataTemplate = "--" + boundary + "\nContent-Disposition: form-data; name=\"image\"; filename=\"image.jpg\";\r\nContent-Type: image/pjpeg\r\n\r\n";
 			byte[] formitembytes = System.Text.Encoding.ASCII.GetBytes(formdataTemplate);
 
@@ -32,6 +32,7 @@ namespace NorlaLio.PrestaShopClass
 			requestStream.Write(formitembytes, 0, formitembytes.Length);
 			requestStream.Write(buffer, 0, buffer.Length);
 			requestStream.Write(boundarybytes, 0, boundarybytes.Length);
+			requestStream.Close();
 
 			WebResponse response = null;
 			StreamReader stIn = null;
