@@ -74,7 +74,7 @@ namespace NorlaLio
             
             user.SetLogin(pstrUser, pstrPassword);
 
-            this.services = new RenraLinNucleusServices(user.BaseUrl, user.UserName, user.Password, user.IgnoreHostnameVerification, user.AdditionalcertificatePath);
+            this.services = new RenraLinNucleusServices(user.BaseUrl, user.UserName, user.Password, user.IgnoreHostnameVerification, user.AdditionalCertificatePath);
 
 
          }
@@ -88,10 +88,10 @@ namespace NorlaLio
             string strResult = "";
 
            
-            foreach (FileExtension foo in (FileExtension[])Enum.GetValues(typeof(FileExtension)))
+            foreach (FileExtension extension in Enum.GetValues(typeof(FileExtension)))
             {
                
-                    strResult += foo.ToString() + ";";
+                    strResult += extension.ToString() + ";";
                
             }
            
@@ -110,9 +110,9 @@ namespace NorlaLio
             if (!InitVar())
                 return strResult;
 
-            foreach (Template myTemplate  in TemplateList)
+            foreach (Template template in TemplateList)
             {
-                strResult += myTemplate.Name + ";";
+                strResult += template.Name + ";";
             }
 
             strResult = strResult.Replace(".xta", "");
@@ -163,9 +163,7 @@ namespace NorlaLio
                     return "Error initialisation";
                 }
 
-                int i = 1;
-
-                for (i = 0; i < TemplateList.Count; i++)
+                for (int i = 0; i < TemplateList.Count; i++)
                 {
                     if (string.Compare(TemplateList[i].Name, TemplateName, false) == 0)
                     {
@@ -200,9 +198,9 @@ namespace NorlaLio
         {
 
             TemplateIndex = pnPosition;
-            user.DataSetNameXsd = (TemplateList[pnPosition]).DataSetName;
-            user.TemplateNameDbLink = (TemplateList[pnPosition]).Name;
-            user.TemplateNameXsd = (TemplateList[pnPosition]).Name;
+            user.DataSetNameXsd = TemplateList[pnPosition].DataSetName;
+            user.TemplateNameDbLink = TemplateList[pnPosition].Name;
+            user.TemplateNameXsd = TemplateList[pnPosition].Name;
 
             user.TemplateItemTypeXsd = TemplateItemType.TEMPLATE_ITEM_V4;
 
@@ -216,17 +214,10 @@ namespace NorlaLio
         /// </summary>
         public string Between(string Text, string FirstString, string LastString)
         {
-            string STR = (string)Text;
-            string FirstString1 = (string)FirstString;
-            string LastString1 = (string)LastString;
+            int Pos1 = Text.IndexOf(FirstString) + FirstString.Length;
+            int Pos2 = Text.IndexOf(LastString);
 
-            string Str;
-
-            int Pos1 = STR.IndexOf(FirstString1) + FirstString1.Length;
-            int Pos2 = STR.IndexOf(LastString1);
-
-            Str = STR.Substring(Pos1, Pos2 - Pos1);
-            return Str;
+            return Text.Substring(Pos1, Pos2 - Pos1);
 
         }
 
@@ -255,7 +246,7 @@ namespace NorlaLio
 
             // Any extension in pstrPath is dropped, and the one chosen below is used instead. For
             // example, "C:\out\inv.txt" with "docx" gives "C:\out\inv.docx".
-            string strFinalPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(pstrPath), System.IO.Path.GetFileNameWithoutExtension(pstrPath));;
+            string strFinalPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(pstrPath), System.IO.Path.GetFileNameWithoutExtension(pstrPath));
 
 
             // An unknown or empty file type falls back to PDF.
@@ -383,7 +374,7 @@ namespace NorlaLio
 
             // A new service instance is built on each call from the shared login. The instance
             // made in Login is not used here.
-            RenraLinNucleusServices services = new RenraLinNucleusServices(user.BaseUrl, user.UserName, user.Password, user.IgnoreHostnameVerification, user.AdditionalcertificatePath);
+            RenraLinNucleusServices services = new RenraLinNucleusServices(user.BaseUrl, user.UserName, user.Password, user.IgnoreHostnameVerification, user.AdditionalCertificatePath);
 
 
             try

@@ -40,7 +40,7 @@ namespace NorlaLio
 
         public bool SecuredConnection { get; set; }
 
-        public string AdditionalcertificatePath { get; set; }
+        public string AdditionalCertificatePath { get; set; }
 
         public string BaseUrl
         {
@@ -182,42 +182,39 @@ namespace NorlaLio
         /// </summary>
         private static Filter GetCustomFilterObdalin()
         {
-            Condition testType = new Condition
+            Condition financeIsB2B = new Condition
             {
                 Field = "Finance",
                 ConditionOperator = ConditionOperator.Equal,
                 Value = "B2B"
             };
 
-            Filter singleFilter1_1 = new Filter
+            Filter orGroup = new Filter
             {
                 FilterOperator = FilterOperator.Or,
                 ConditionList = new List<Condition>()
                         {
-                            testType, testType
+                            financeIsB2B, financeIsB2B
                         }
             };
 
-            Filter singleFilter1_2 = new Filter
+            Filter andGroup = new Filter
             {
                 FilterOperator = FilterOperator.And,
                 ConditionList = new List<Condition>()
                         {
-                         testType,testType, testType
+                         financeIsB2B,financeIsB2B, financeIsB2B
                         }
             };
 
-            Filter singleFilter1 = new Filter
+            return new Filter
             {
                 FilterOperator = FilterOperator.Or,
                 FilterList = new List<Filter>()
                         {
-                         singleFilter1_1,singleFilter1_2      
+                         orGroup,andGroup      
                         }
             };
-
-
-            return singleFilter1;
         }
 
         /**
@@ -234,7 +231,7 @@ namespace NorlaLio
 			SecuredConnection = true,
             UseHostAlias = true,
             // An empty setting means no additional certificate.
-            AdditionalcertificatePath = string.IsNullOrEmpty(NorlaLio.Properties.Settings.Default.RenraLinAdditionalCertificatePath) ? null : NorlaLio.Properties.Settings.Default.RenraLinAdditionalCertificatePath,
+            AdditionalCertificatePath = string.IsNullOrEmpty(NorlaLio.Properties.Settings.Default.RenraLinAdditionalCertificatePath) ? null : NorlaLio.Properties.Settings.Default.RenraLinAdditionalCertificatePath,
             IgnoreHostnameVerification = false,
 
             ExtString = "Pdf",
