@@ -30,10 +30,10 @@ namespace NorlaLio.JsonClass
             jsonDocument.Append("{");
 
             // Children are joined with ", " inside braces; an empty document gives "{}".
-            for (int elements = 0; elements < Elements.Count; elements++)
+            for (int i = 0; i < Elements.Count; i++)
             {
-                if (elements == 0) jsonDocument.Append(Elements[elements].ToJson());
-                else jsonDocument.Append(", " + Elements[elements].ToJson());
+                if (i == 0) jsonDocument.Append(Elements[i].ToJson());
+                else jsonDocument.Append(", " + Elements[i].ToJson());
             }
 
             jsonDocument.Append("}");
@@ -63,15 +63,15 @@ namespace NorlaLio.JsonClass
             // Token parser: the text is split on commas and newlines only, so it expects one key
             // or brace per line. A comma inside a string value splits it; the value branch joins
             // those pieces back and stores the joined value.
-            String[] jsonParser = pstrJson.Split(new char[] { ',', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            String[] tokens = pstrJson.Split(new char[] { ',', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
             Elements.Clear();
 
             // Skips the first and last tokens, taken as the outer braces. The recursive call
             // returns the index of the last token it used, and the loop then steps past it.
-            for (int parser = 1; parser < jsonParser.Length - 1; parser++)
+            for (int index = 1; index < tokens.Length - 1; index++)
             {
-                parser = JsonConstrutor(jsonParser, parser, Elements, this);
+                index = ParseElement(tokens, index, Elements, this);
             }
         }
 
@@ -80,17 +80,17 @@ namespace NorlaLio.JsonClass
         /// token. A line it can't read, with no colon or nothing after it, throws a
         /// FormatException naming that line.
         /// </summary>
-        private int JsonConstrutor(String[] pJsonParser, int piIndex, List<JsonElementClass> pList, JsonElementClass pParent)
+        private int ParseElement(String[] pTokens, int piIndex, List<JsonElementClass> pList, JsonElementClass pParent)
         {
             try
             {
-                if (pJsonParser[piIndex].Trim() == "{")
+                if (pTokens[piIndex].Trim() == "{")
                 {
                     JsonStructureClass jsonElement = new JsonStructureClass(pParent);
 
                     piIndex++; //déplace sur l'élément suivant
-                    for (; piIndex < pJsonParser.Length - 1 && pJsonParser[piIndex].Trim() != "}"; piIndex++)
-                        piIndex = JsonConstrutor(pJsonParser, piIndex, jsonElement.Elements, jsonElement);
+                    for (; piIndex < pTokens.Length - 1 && pTokens[piIndex].Trim() != "}"; piIndex++)
+                        piIndex = ParseElement(pTokens, piIndex, jsonElement.Elements, jsonElement);
 
                     pList.Add(jsonElement);
                 }
@@ -98,9 +98,9 @@ namespace NorlaLio.JsonClass
                 {
                     // Splits at the first colon only, so a value that holds a colon, such as a
                     // time, stays whole.
-                    String[] strElement = pJsonParser[piIndex].Split(new char[] { ':' }, 2);
+                    String[] strElement = pTokens[piIndex].Split(new char[] { ':' }, 2);
 
-                    if (piIndex < pJsonParser.Length - 1 && (strElement[1].Trim() == "[" || strElement[1].Trim() == "[]"))
+                    if (piIndex < pTokens.Length - 1 && (strElement[1].Trim() == "[" || strElement[1].Trim() == "[]"))
                     {
                         JsonArrayClass listClass = new JsonArrayClass(strElement[0].Replace("\"", ""), pParent);
 
@@ -108,8 +108,8 @@ namespace NorlaLio.JsonClass
                         if (strElement[1].Trim() == "[")
                         {
                             piIndex++; //déplace sur l'élément suivant
-                            for (; piIndex < pJsonParser.Length - 1 && pJsonParser[piIndex].Trim() != "]"; piIndex++)
-                                piIndex = JsonConstrutor(pJsonParser, piIndex, listClass.Elements, listClass);
+                            for (; piIndex < pTokens.Length - 1 && pTokens[piIndex].Trim() != "]"; piIndex++)
+                                piIndex = ParseElement(pTokens, piIndex, listClass.Elements, listClass);
                         }
 
                         pList.Add(listClass);
@@ -121,8 +121,8 @@ namespace NorlaLio.JsonClass
                             JsonStructureClass jsonElement = new JsonStructureClass(strElement[0].Trim().Replace("\"", ""), pParent);
 
                             piIndex++; //déplace sur l'élément suivant
-                            for (; piIndex < pJsonParser.Length - 1 && pJsonParser[piIndex].Trim() != "}"; piIndex++)
-                                piIndex = JsonConstrutor(pJsonParser, piIndex, jsonElement.Elements, jsonElement);
+                            for (; piIndex < pTokens.Length - 1 && pTokens[piIndex].Trim() != "}"; piIndex++)
+                                piIndex = ParseElement(pTokens, piIndex, jsonElement.Elements, jsonElement);
 
                             pList.Add(jsonElement);
                         }
@@ -133,10 +133,10 @@ namespace NorlaLio.JsonClass
                             // Joins the following tokens while they are neither a new key nor a
                             // closing bracket. For example "a, b" is rebuilt as "a, b", with the
                             // comma put back.
-                            while (piIndex + 1 < pJsonParser.Length - 1 && !pJsonParser[piIndex + 1].Contains("\":") && pJsonParser[piIndex + 1].Trim() != "}" && pJsonParser[piIndex + 1].Trim() != "]")
+                            while (piIndex + 1 < pTokens.Length - 1 && !pTokens[piIndex + 1].Contains("\":") && pTokens[piIndex + 1].Trim() != "}" && pTokens[piIndex + 1].Trim() != "]")
                             {
                                 piIndex++;
-                                line += ',' + pJsonParser[piIndex];
+                                line += ',' + pTokens[piIndex];
                             }
 
                             String strType;
@@ -161,7 +161,7 @@ namespace NorlaLio.JsonClass
             }
             catch (IndexOutOfRangeException e)
             {
-                throw new FormatException("The JSON line can't be read: " + pJsonParser[piIndex].Trim(), e);
+                throw new FormatException("The JSON line can't be read: " + pTokens[piIndex].Trim(), e);
             }
         }
     }

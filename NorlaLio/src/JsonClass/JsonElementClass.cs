@@ -60,17 +60,17 @@ namespace NorlaLio.JsonClass
 
         public List<JsonElementClass> GetByElementName(string pstrElementName)
         {
-            List<JsonElementClass> List = new List<JsonElementClass>();
+            List<JsonElementClass> matches = new List<JsonElementClass>();
 
             foreach (JsonElementClass element in Elements)
             {
                 // Both sides are trimmed here, unlike GetFirstElement, which compares names
                 // exactly.
                 if (element.strElementName.Trim() == pstrElementName.Trim())
-                    List.Add(element);
+                    matches.Add(element);
             }
 
-            return List;
+            return matches;
         }
         /// <summary>
         /// Returns the first child whose name matches exactly, or null when none does.

@@ -32,7 +32,7 @@ namespace NorlaLio.JsonClass
             strJson += "{";
 
             int i = 0;
-            foreach (JsonElementClass WBElement in this.Elements)
+            foreach (JsonElementClass element in this.Elements)
             {
                 // A comma goes before every member except the first, so there is never a trailing
                 // comma.
@@ -40,7 +40,7 @@ namespace NorlaLio.JsonClass
                 {
                     strJson += ",";
                 }
-                strJson += WBElement.ToJson();
+                strJson += element.ToJson();
                 i++;
             }
 
