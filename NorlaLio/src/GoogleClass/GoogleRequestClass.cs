@@ -27,7 +27,7 @@ namespace NorlaLio.GoogleClass
         /// </summary>
         internal static string ApiKey = "YOUR_API_KEY";
 
-        internal bool bModifed;
+        internal bool bModified;
 
         public bool RequestError;
         public Exception Error;
@@ -46,7 +46,7 @@ namespace NorlaLio.GoogleClass
 
         public GoogleRequestClass()
         {
-            bModifed = false;
+            bModified = false;
             RequestError = false;
         }
 
@@ -74,10 +74,8 @@ namespace NorlaLio.GoogleClass
         // Accepte uniquement un certificat serveur valide
         //---------------------------------------------------------------------
 
-        internal bool AcceptAllCertifications(object sender, X509Certificate certification, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        internal bool AcceptValidCertificate(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
-            // Despite its name, this accepts a certificate only when there are no SSL policy
-            // errors.
             return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
         }
         //---------------------------------------------------------------------
@@ -115,7 +113,7 @@ namespace NorlaLio.GoogleClass
                 HttpWebRequest request = WebRequest.Create(strQuery) as HttpWebRequest;
 
                 // Le callBack vérifie la validité du certificat ssl du serveur
-                System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
+                System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptValidCertificate);
 
                 request.Method = "GET";
                 request.Headers.Add("Authorization: Bearer " + AuthToken);
@@ -147,9 +145,8 @@ namespace NorlaLio.GoogleClass
                 }
 
                 // The API replies in UTF-8.
-                System.Text.Encoding encoding = System.Text.Encoding.UTF8;
                 using (StreamReader loResponseStream = new
-                    StreamReader(request.GetResponse().GetResponseStream(), encoding))
+                    StreamReader(request.GetResponse().GetResponseStream(), System.Text.Encoding.UTF8))
                     return loResponseStream.ReadToEnd();
             }
             catch (Exception e)
@@ -208,7 +205,7 @@ namespace NorlaLio.GoogleClass
 
             int iHour = 0;
             int iMinutes = 0;
-            int iSecondes = 0;
+            int iSeconds = 0;
 
             switch (time.Length)
             {
@@ -221,18 +218,16 @@ namespace NorlaLio.GoogleClass
                     iMinutes = int.Parse(time[1]);
                     break;
 
-                case 3: //HOUR, MINUTES & SECONDES
+                case 3: //HOUR, MINUTES & SECONDS
                     iHour = int.Parse(time[0]);
                     iMinutes = int.Parse(time[1]);
-                    iSecondes = int.Parse(time[2].Split('+')[0]);
+                    iSeconds = int.Parse(time[2].Split('+')[0]);
                     break;
             }
 
             // The zone offset is dropped, and the result keeps the wall-clock time with Kind set
             // to Unspecified.
-            DateTime dDate = new DateTime(iYear, iMonth, iDay, iHour, iMinutes, iSecondes);
-
-            return dDate;
+            return new DateTime(iYear, iMonth, iDay, iHour, iMinutes, iSeconds);
         }
     }
     //============================================================================

@@ -40,18 +40,18 @@ namespace NorlaLio.GoogleClass.Calendar
             if (jsonDocument == null)
                 return null;
 
-            List<JsonElementClass> emails = jsonDocument.GetByElementName("items");
-            if (emails == null)
+            List<JsonElementClass> items = jsonDocument.GetByElementName("items");
+            if (items == null)
                 return null;
-            List gcl = new List();
+            List events = new List();
     
-            foreach(JsonStructureClass elts in ((JsonListClass)emails[0]).Elements)
+            foreach(JsonStructureClass item in ((JsonListClass)items[0]).Elements)
             {
                 NorlaLio.JsonClass.JsonDocumentClass jDic = new JsonDocumentClass();
-                jDic.Load(elts);
-		        gcl.AddValue(new GoogleEventClass(jDic));
+                jDic.Load(item);
+		        events.AddValue(new GoogleEventClass(jDic));
             }
-            return gcl;
+            return events;
         }
 
         public List GetCalendarList()
@@ -59,15 +59,15 @@ namespace NorlaLio.GoogleClass.Calendar
             NorlaLio.JsonClass.JsonDocumentClass jDic = JsonRequest(Properties.Settings.Default.GoogleCalendarApiUrl + "users/me/", "calendarList", null, "", "");
             if (jDic != null)
             {
-                List actual = new List();
-                foreach (JsonElementClass entryy in ((JsonArrayClass)jDic.Elements[3]).Elements)
+                List calendars = new List();
+                foreach (JsonElementClass entry in ((JsonArrayClass)jDic.Elements[3]).Elements)
                 {
-                    GoogleCalendarClass gle = new GoogleCalendarClass();
-                    gle.InitFields((JsonListClass)entryy);
-                    actual.AddValue(gle);
+                    GoogleCalendarClass calendar = new GoogleCalendarClass();
+                    calendar.InitFields((JsonListClass)entry);
+                    calendars.AddValue(calendar);
                 }
 
-                return actual;
+                return calendars;
             }
             return null;
         }
@@ -98,8 +98,7 @@ namespace NorlaLio.GoogleClass.Calendar
                 NorlaLio.JsonClass.JsonDocumentClass jDic = JsonRequest(strGoogleID + "/events/" + pstrEventID, null, null, null);
                 if (jDic != null)
                 {
-                    GoogleEventClass actual = new GoogleEventClass(jDic);
-                    return actual;
+                    return new GoogleEventClass(jDic);
                 }
             }
             return null;
