@@ -14,7 +14,7 @@ namespace NorlaLio
     public class EidClass
     {
         public Exception LastException;
-        private Module m = null;
+        private Module module = null;
 
         public String Name = "";
         public String FirstName = "";
@@ -42,14 +42,14 @@ namespace NorlaLio
             mFileName = pstrFileName;
             // A module that is already loaded is released before the new one is loaded.
             Dispose();
-            m = Module.GetInstance(mFileName);
+            module = Module.GetInstance(mFileName);
         }
         public void Dispose()
         {
-            if (m != null)
+            if (module != null)
             {
-                m.Dispose();
-                m = null;
+                module.Dispose();
+                module = null;
             }
         }
         public EidClass()
@@ -57,8 +57,6 @@ namespace NorlaLio
         }
         public String ReadInfo()
         {
-            String strValue;
-
             Name = GetData("surname");
             // Joined with a space and trimmed, so an empty third initial leaves no trailing space.
             FirstName = (GetData("firstnames") + " " + GetData("first_letter_of_third_given_name")).Trim();
@@ -78,10 +76,9 @@ namespace NorlaLio
             // Each field read reloads the module if it is null; disposing here frees the reader
             // after the whole batch is read (a failed read may have released it already).
             Dispose();
-            strValue = "";
 
             // Always returns an empty string; the results go into the public fields.
-            return strValue;
+            return "";
         }
 
         public String GetData(String label)
@@ -90,40 +87,40 @@ namespace NorlaLio
 
             // Loads the module lazily, so GetData also works after ReadInfo or Dispose has set it
             // to null.
-            if (m == null)
-                m = Module.GetInstance(mFileName);
+            if (module == null)
+                module = Module.GetInstance(mFileName);
             try
             {
-                Slot[] slots = m.GetSlotList(true);
+                Slot[] slots = module.GetSlotList(true);
                 if (slots.Length > 0)
                 {
                     Slot slot = slots[0];
                     Session sess = slot.Token.OpenSession(true);
 
-                    ByteArrayAttribute attr = new ByteArrayAttribute(Net.Sf.Pkcs11.Wrapper.CKA.CKA_CLASS);
+                    ByteArrayAttribute classAttribute = new ByteArrayAttribute(Net.Sf.Pkcs11.Wrapper.CKA.CKA_CLASS);
 
                     // Class value 0 as four bytes, matched together with the label to select data
                     // objects.
-                    attr.Value = System.BitConverter.GetBytes(0);
+                    classAttribute.Value = System.BitConverter.GetBytes(0);
 
-                    ByteArrayAttribute attr2 = new ByteArrayAttribute(Net.Sf.Pkcs11.Wrapper.CKA.CKA_LABEL);
+                    ByteArrayAttribute labelAttribute = new ByteArrayAttribute(Net.Sf.Pkcs11.Wrapper.CKA.CKA_LABEL);
 
-                    attr2.Value = System.Text.Encoding.UTF8.GetBytes(label);
+                    labelAttribute.Value = System.Text.Encoding.UTF8.GetBytes(label);
 
-                    sess.FindObjectsInit(new P11Attribute[] { attr, attr2 });
-                    P11Object[] o = sess.FindObjects(50);
+                    sess.FindObjectsInit(new P11Attribute[] { classAttribute, labelAttribute });
+                    P11Object[] objects = sess.FindObjects(50);
                     // Walks the matches from last to first, so the value kept is that of the first
                     // object returned.
-                    for (int x = o.Length; x > 0; x--)
+                    for (int x = objects.Length; x > 0; x--)
                     {
-                        Data d = (o[x - 1] as Data);
+                        Data data = objects[x - 1] as Data;
 
                         // This overwrites the parameter, which is not used again after the search.
-                        label = d.Label.ToString();
+                        label = data.Label.ToString();
                         if (label != null) Console.WriteLine(label);
-                        if (d.Value.Value != null)
+                        if (data.Value.Value != null)
                         {
-                            strValue = System.Text.Encoding.UTF8.GetString(d.Value.Value);
+                            strValue = System.Text.Encoding.UTF8.GetString(data.Value.Value);
                             Console.WriteLine(strValue);
                         }
                     }
@@ -151,30 +148,30 @@ namespace NorlaLio
         {
             byte[] Value = null;
 
-            if (m == null)
-                m = Module.GetInstance(mFileName);
+            if (module == null)
+                module = Module.GetInstance(mFileName);
             try
             {
-                Slot[] slots = m.GetSlotList(true);
+                Slot[] slots = module.GetSlotList(true);
                 if (slots.Length > 0)
                 {
                     Slot slot = slots[0];
                     Session sess = slot.Token.OpenSession(true);
 
-                    ByteArrayAttribute attr = new ByteArrayAttribute(Net.Sf.Pkcs11.Wrapper.CKA.CKA_LABEL);
-                    attr.Value = System.Text.Encoding.UTF8.GetBytes(Filename);
+                    ByteArrayAttribute labelAttribute = new ByteArrayAttribute(Net.Sf.Pkcs11.Wrapper.CKA.CKA_LABEL);
+                    labelAttribute.Value = System.Text.Encoding.UTF8.GetBytes(Filename);
 
-                    ByteArrayAttribute attr2 = new ByteArrayAttribute(Net.Sf.Pkcs11.Wrapper.CKA.CKA_CLASS);
-                    attr2.Value = System.BitConverter.GetBytes(0);
+                    ByteArrayAttribute classAttribute = new ByteArrayAttribute(Net.Sf.Pkcs11.Wrapper.CKA.CKA_CLASS);
+                    classAttribute.Value = System.BitConverter.GetBytes(0);
 
-                    sess.FindObjectsInit(new P11Attribute[] { attr, attr2 });
+                    sess.FindObjectsInit(new P11Attribute[] { labelAttribute, classAttribute });
                     // Only one match is fetched; the photo is expected under a single label.
-                    P11Object[] o = sess.FindObjects(1);
+                    P11Object[] objects = sess.FindObjects(1);
 
-                    if (o.Length > 0)
+                    if (objects.Length > 0)
                     {
-                        Data d = (o[0] as Data);
-                        Value = d.Value.Value;
+                        Data data = objects[0] as Data;
+                        Value = data.Value.Value;
                     }
                     sess.FindObjectsFinal();
                     sess.Dispose();
@@ -193,9 +190,8 @@ namespace NorlaLio
         }
         private String ConvertUtf8ToString(String s)
         {
-            String strValue = System.Text.Encoding.UTF8.GetString
+            return System.Text.Encoding.UTF8.GetString
                   (System.Text.Encoding.Default.GetBytes(s));
-            return strValue;
         }
         /// <summary>
         /// Overwrites any existing file at pcFileName with the raw photo bytes; with no card or
@@ -206,10 +202,10 @@ namespace NorlaLio
             Picture = GetFile("PHOTO_FILE");
             if (Picture == null)
                 return;
-            FileStream f = new FileStream(pcFileName, FileMode.Create);
-            BinaryWriter iop = new BinaryWriter(f);
-            iop.Write(Picture);
-            iop.Close();
+            FileStream file = new FileStream(pcFileName, FileMode.Create);
+            BinaryWriter writer = new BinaryWriter(file);
+            writer.Write(Picture);
+            writer.Close();
         }
     }
 }
