@@ -30,128 +30,128 @@ namespace NorlaLio
             switch (lcCountry)
             {
                 case "AD":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
                 case "AT":
-                    return lcIban.Substring(4, 5); ;
+                    return lcIban.Substring(4, 5);
                 case "BA":
-                    return lcIban.Substring(4, 3); ;
+                    return lcIban.Substring(4, 3);
                 case "BE":
-                    return lcIban.Substring(4, 3); ;
+                    return lcIban.Substring(4, 3);
                 case "DE":
-                    return lcIban.Substring(4, 8); ;
+                    return lcIban.Substring(4, 8);
                 case "ES":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
                 case "FR":
-                    return lcIban.Substring(4, 5); ;
+                    return lcIban.Substring(4, 5);
                 case "PL":
-                    return lcIban.Substring(4, 7); ;
+                    return lcIban.Substring(4, 7);
 
                 case "BG":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "HR":
-                    return lcIban.Substring(4, 7); ;
+                    return lcIban.Substring(4, 7);
 
                 case "CY":
-                    return lcIban.Substring(4, 3); ;
+                    return lcIban.Substring(4, 3);
 
                 case "CZ":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "DK":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "EE":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "FO":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "FI":
-                    return lcIban.Substring(4, 6); ;
+                    return lcIban.Substring(4, 6);
 
                 case "GI":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "GB":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "GR":
-                    return lcIban.Substring(4, 7); ;
+                    return lcIban.Substring(4, 7);
 
                 case "GL":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "HU":
-                    return lcIban.Substring(4, 7); ;
+                    return lcIban.Substring(4, 7);
 
                 case "IS":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "IE":
                     // The Irish code starts after the 4-character bank identifier, at position 8.
-                    return lcIban.Substring(8, 6); ;
+                    return lcIban.Substring(8, 6);
 
                 case "IT":
-                    return lcIban.Substring(5, 5); ;
+                    return lcIban.Substring(5, 5);
 
                 case "LV":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "LI":
-                    return lcIban.Substring(4, 5); ;
+                    return lcIban.Substring(4, 5);
 
                 case "LT":
-                    return lcIban.Substring(4, 5); ;
+                    return lcIban.Substring(4, 5);
 
                 case "LU":
-                    return lcIban.Substring(4, 3); ;
+                    return lcIban.Substring(4, 3);
 
                 case "MK":
-                    return lcIban.Substring(4, 3); ;
+                    return lcIban.Substring(4, 3);
 
                 case "MT":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "MC":
-                    return lcIban.Substring(4, 5); ;
+                    return lcIban.Substring(4, 5);
 
                 case "NL":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "NO":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "PT":
-                    return lcIban.Substring(4, 8); ;
+                    return lcIban.Substring(4, 8);
 
                 case "RO":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "SM":
-                    return lcIban.Substring(5, 5); ;
+                    return lcIban.Substring(5, 5);
 
                 case "CS":
-                    return lcIban.Substring(4, 3); ;
+                    return lcIban.Substring(4, 3);
 
                 case "SK":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
 
                 case "SI":
-                    return lcIban.Substring(4, 5); ;
+                    return lcIban.Substring(4, 5);
 
                 case "SE":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 case "CH":
-                    return lcIban.Substring(4, 5); ;
+                    return lcIban.Substring(4, 5);
 
                 case "TR":
-                    return lcIban.Substring(4, 5); ;
+                    return lcIban.Substring(4, 5);
 
                 case "TN":
-                    return lcIban.Substring(4, 4); ;
+                    return lcIban.Substring(4, 4);
 
                 default:
                     return "THE FUNCTION CAN NOT EXTRACT THE BANK NUMBER FOR THIS COUNTRY";
@@ -316,10 +316,10 @@ namespace NorlaLio
         public bool IbanCheckValid(string pcIbanNumber)
         {
             string lcNumber;
-            StringBuilder lcBinary = new StringBuilder();
+            StringBuilder lcDigits = new StringBuilder();
             int lnValue;
-            int lnSub0;
-            int lnSub1;
+            int lnRemainder;
+            int lnDigit;
 
             pcIbanNumber = pcIbanNumber.Replace("IBAN:", "");
             pcIbanNumber = pcIbanNumber.Replace(":", "");
@@ -342,33 +342,33 @@ namespace NorlaLio
             {
                 if (Char.IsLetter(lChar))
                 {
-                    lnValue = (int)lChar - (int)('A') + 10;
+                    lnValue = lChar - 'A' + 10;
                 }
                 else if (Char.IsDigit(lChar))
                 {
-                    lnValue = (int)lChar - (int)('0');
+                    lnValue = lChar - '0';
                 }
                 else
                 {
                     return false;
                 }
-                lcBinary.Append(lnValue);
+                lcDigits.Append(lnValue);
             }
-            lcNumber = lcBinary.ToString();
+            lcNumber = lcDigits.ToString();
 
-            lnSub0 = int.Parse(lcNumber.Substring(0, 1));
+            lnRemainder = int.Parse(lcNumber.Substring(0, 1));
 
             // Reduces one digit at a time so the running value stays below 970 and fits an int
             // however long the IBAN is.
             for (int i = 1; i < lcNumber.Length; i++)
             {
-                lnSub1 = int.Parse(lcNumber.Substring(i, 1));
-                lnSub0 *= 10;
-                lnSub0 += lnSub1;
-                lnSub0 = lnSub0 % 97;
+                lnDigit = int.Parse(lcNumber.Substring(i, 1));
+                lnRemainder *= 10;
+                lnRemainder += lnDigit;
+                lnRemainder = lnRemainder % 97;
             }
 
-            return (lnSub0 == 1);
+            return (lnRemainder == 1);
         }
 
 
@@ -450,23 +450,23 @@ namespace NorlaLio
             string lcBBANNumber = pcBBANNumber;
             string lcBBANAndCC;
             long lnControlKey;
-            StringBuilder lcBinary = new StringBuilder();
+            StringBuilder lcDigits = new StringBuilder();
             int lnValue;
 
             foreach (char lChar in lcBBANNumber)
             {
                 if (Char.IsLetter(lChar))
                 {
-                    lnValue = (int)lChar - (int)('A') + 10;
+                    lnValue = lChar - 'A' + 10;
                 }
                 else
                 {
-                    lnValue = (int)lChar - (int)('0');
+                    lnValue = lChar - '0';
                 }
-                lcBinary.Append(lnValue);
+                lcDigits.Append(lnValue);
             }
 
-            lcBBANNumber = lcBinary.ToString();
+            lcBBANNumber = lcDigits.ToString();
 
             lnControlKey = 0;
 
