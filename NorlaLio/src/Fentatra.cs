@@ -242,8 +242,6 @@ namespace NorlaLio
         public string CreateDocumentByString(string pstrXml, string pstrPath, string pstrFileType)
         {
             
-            string strResult;
-
             // Any extension in pstrPath is dropped, and the one chosen below is used instead. For
             // example, "C:\out\inv.txt" with "docx" gives "C:\out\inv.docx".
             string strFinalPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(pstrPath), System.IO.Path.GetFileNameWithoutExtension(pstrPath));
