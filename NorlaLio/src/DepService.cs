@@ -48,14 +48,14 @@ namespace NorlaLio {
 
                         // Check Status
                         if (!Result.IsSuccess)
-                            return Boolean.Parse("False");
+                            return false;
                     }
                     tokenSession = Result.TokenSession;
-                    return Boolean.Parse("True");
+                    return true;
                 }
                 catch (Exception e) {
                     LastErrorMsg = e.Message;
-                    return Boolean.Parse("False");
+                    return false;
                 }
             }
             #endregion
@@ -110,7 +110,7 @@ namespace NorlaLio {
                 }
                 if (!GetToken(pcLogin, pcPassword)) {
                     pcErrorMsg = "Connexion error : "+LastErrorMsg;
-                    return Boolean.Parse("False");
+                    return false;
                 }
 
                 // Check folder
@@ -118,7 +118,7 @@ namespace NorlaLio {
                 if (!loDirectoryInfo.Exists)
                 {
                     pcErrorMsg = "Folder doesn't exist";
-                    return Boolean.Parse("False");
+                    return false;
                 }
 
                 String[] loFileArray = pcFileArray.Split(';');
@@ -138,7 +138,7 @@ namespace NorlaLio {
                                                                 lcCodeType, // CustomType 
                                                                 "", // property name array
                                                                 "", // property value array
-                                                                Convert.ToUInt32(0), // Scanner sheet number => not use
+                                                                0, // Scanner sheet number => not use
                                                                 null, // property name array for the last batch
                                                                 null, // property value array for the last batch
                                                                 "" // PdfContent
@@ -147,14 +147,14 @@ namespace NorlaLio {
                         catch (Exception e)
                         {
                             pcErrorMsg = e.Message;
-                            return Boolean.Parse("False");
+                            return false;
                         }
                         if (!Result.IsSuccess)
                         {
                             pcErrorMsg = Result.ErrorMessage;
                             if (batchId != "")
                                 DeleteCurrentBatch("");
-                            return Boolean.Parse("False");
+                            return false;
                         }
                         else
                         { // Update the batchId
@@ -167,30 +167,30 @@ namespace NorlaLio {
                 // Close Session
                 Result = oDataExchange.CloseSession(tokenSession);
                 if (Result.IsSuccess)
-                    return Boolean.Parse("True");
+                    return true;
                 else
                 {
                     pcErrorMsg = Result.ErrorMessage;
-                    return Boolean.Parse("False");
+                    return false;
                 }
             }
 
             public Boolean DeleteCurrentBatch(String lcError) {
                 if (batchId == "") {
                     lcError = "BatchId empty";
-                    return Boolean.Parse("False");
+                    return false;
                 }
                 if (tokenSession == "")
                 {
                     lcError = "tokenSession empty";
-                    return Boolean.Parse("False");
+                    return false;
                 }
                 Result = oDataExchange.DeleteBatch(tokenSession, batchId);
                     if (Result.IsSuccess)
-                        return Boolean.Parse("True");
+                        return true;
                 else {
                     lcError = Result.ErrorMessage;
-                    return Boolean.Parse("False");
+                    return false;
                 }
             }
 
