@@ -70,7 +70,7 @@ namespace NorlaLio
             string sExceptionMessage = string.Empty;
             // The body is encoded as ISO-8859-1, so characters outside Latin-1 will not come
             // through as they are.
-            System.Text.Encoding ObjEncode = System.Text.Encoding.GetEncoding("iso-8859-1");
+            System.Text.Encoding bodyEncoding = System.Text.Encoding.GetEncoding("iso-8859-1");
 
             try
             {
@@ -85,7 +85,7 @@ namespace NorlaLio
                 Msg = new MailMessage();
 
                 Msg.Body = pstrBody.ToString();
-                Msg.BodyEncoding = ObjEncode;
+                Msg.BodyEncoding = bodyEncoding;
                 Msg.IsBodyHtml = pbHTML;
                 Msg.Body = pstrBody;
                 Msg.Subject = pstrSubject;
@@ -94,9 +94,9 @@ namespace NorlaLio
 
                 if (pAttachments != null)
                 {
-                    foreach (System.Net.Mail.Attachment att in pAttachments)
+                    foreach (System.Net.Mail.Attachment attachment in pAttachments)
                     {
-                        Msg.Attachments.Add(att);
+                        Msg.Attachments.Add(attachment);
                     }    
                 }
 
