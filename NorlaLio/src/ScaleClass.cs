@@ -62,9 +62,8 @@ namespace NorlaLio
 					sw.WriteLine(DateTime.Now + "&" + st);
 					sw.Close();
 				}
-				catch (Exception e)
+				catch (Exception)
 				{
-					string m = e.Message;
 					return false;
 				}
 			}
@@ -84,11 +83,11 @@ namespace NorlaLio
 				sp.Write("W");
 				WriteToFile("Out --> W");
 				Thread.Sleep(200);
-				string l = sp.ReadExisting();
-				WriteToFile("In <-- " + l);
-				if (l == null || l.Length < 2)
+				string reply = sp.ReadExisting();
+				WriteToFile("In <-- " + reply);
+				if (reply == null || reply.Length < 2)
 					return false;
-				weightLB = l.Substring(1, l.Length - 2);
+				weightLB = reply.Substring(1, reply.Length - 2);
 			}
 			catch (Exception e)
 			{

@@ -80,9 +80,8 @@ namespace NorlaLio.Scales
                     sw.WriteLine(System.DateTime.Now + "&" + st);
                     sw.Close();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string s = e.Message;
                     return (false);
                 }
             }
