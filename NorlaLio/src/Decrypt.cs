@@ -28,8 +28,7 @@ namespace NorlaLio
 			memoryStream.Close();
 			cryptoStream.Close();
 
-			string encryptedMessage = Convert.ToBase64String(cipherMessageArray);
-			return encryptedMessage;
+			return Convert.ToBase64String(cipherMessageArray);
 		}
 	}
 }
