@@ -657,10 +657,10 @@ namespace ZalsaLor.services
             
             //construct a JSON object containing the DocumentInfo (needed because of inner properties with just whitespace in them).
             JObject output = new JObject();
-            JToken createDocumentRespone = JObject.Parse(response).GetValue("CreateDocumentResponse");
-            if (createDocumentRespone is JObject)
+            JToken createDocumentResponse = JObject.Parse(response).GetValue("CreateDocumentResponse");
+            if (createDocumentResponse is JObject)
             {
-                JObject createDocumentResponseJOBJ = createDocumentRespone as JObject;
+                JObject createDocumentResponseJOBJ = createDocumentResponse as JObject;
 
                 output.Add("RequestId", createDocumentResponseJOBJ.GetValue("requestId"));
                 output.Add("IsFinished", createDocumentResponseJOBJ.GetValue("finished"));
@@ -780,10 +780,10 @@ namespace ZalsaLor.services
 
             //construct a JSON object containing the DocumentInfo (needed because of inner properties with just whitespace in them).
             JObject output = new JObject();
-            JToken createDocumentRespone = JObject.Parse(response).GetValue("CreateDocumentResponse");
-            if (createDocumentRespone is JObject)
+            JToken createDocumentResponse = JObject.Parse(response).GetValue("CreateDocumentResponse");
+            if (createDocumentResponse is JObject)
             {
-                JObject createDocumentResponseJOBJ = createDocumentRespone as JObject;
+                JObject createDocumentResponseJOBJ = createDocumentResponse as JObject;
 
                 output.Add("RequestId", createDocumentResponseJOBJ.GetValue("requestId"));
                 output.Add("IsFinished", createDocumentResponseJOBJ.GetValue("finished"));
