@@ -98,7 +98,7 @@ namespace NorlaLio
             // this line throws.
             if (this.UploadFileList.Count > 0)
             {
-                Achievement = ((float)_intUploadAchievement / (float)this.UploadFileList.Count) * 100;
+                Achievement = ((float)_intUploadAchievement / this.UploadFileList.Count) * 100;
             }
             return Achievement;
         }
