@@ -41,27 +41,24 @@ public class TemplateItemType
     public static TemplateItemType ConvertNameToTemplateItemType(String name)
     {
         // Old template item type
-        TemplateItemType oldTemplateItemType = TEMPLATE_ITEM_V3;
         // Exact, case-sensitive comparison with the wire names; null matches nothing.
-        if (String.Equals(name, oldTemplateItemType.Name))
+        if (String.Equals(name, TEMPLATE_ITEM_V3.Name))
         {
             // The shared static instance is returned, so reference comparison with the fields
             // above works.
-            return oldTemplateItemType;
+            return TEMPLATE_ITEM_V3;
         }
 
         // New template item type
-        TemplateItemType newTemplateItemType = TEMPLATE_ITEM_V4;
-        if (String.Equals(name, newTemplateItemType.Name))
+        if (String.Equals(name, TEMPLATE_ITEM_V4.Name))
         {
-            return newTemplateItemType;
+            return TEMPLATE_ITEM_V4;
         }
 
         // Multipart template item type
-        TemplateItemType multipartTemplateItemType = TEMPLATE_ITEM_MULTIPART;
-        if (String.Equals(name, multipartTemplateItemType.Name))
+        if (String.Equals(name, TEMPLATE_ITEM_MULTIPART.Name))
         {
-            return multipartTemplateItemType;
+            return TEMPLATE_ITEM_MULTIPART;
         }
 
         // An unrecognised name yields null, which the create-document builders send as an empty

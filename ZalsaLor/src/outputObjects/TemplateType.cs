@@ -51,41 +51,36 @@ public class TemplateType
     public static TemplateType ConvertNameToTemplateType(String name)
     {
         // Body
-        TemplateType bodyTemplateType = BODY;
         // String.Equals is ordinal and case-sensitive, and a null name matches nothing.
-        if (String.Equals(name, bodyTemplateType.Name))
+        if (String.Equals(name, BODY.Name))
         {
             // The shared static instance is returned, so callers can compare by reference with
             // BODY, HEADER and the others.
-            return bodyTemplateType;
+            return BODY;
         }
 
         // Header
-        TemplateType headerTemplateType = HEADER;
-        if (String.Equals(name, headerTemplateType.Name))
+        if (String.Equals(name, HEADER.Name))
         {
-            return headerTemplateType;
+            return HEADER;
         }
 
         // Footer
-        TemplateType footerTemplateType = FOOTER;
-        if (String.Equals(name, footerTemplateType.Name))
+        if (String.Equals(name, FOOTER.Name))
         {
-            return footerTemplateType;
+            return FOOTER;
         }
 
         // Insert
-        TemplateType insertTemplateType = INSERT;
-        if (String.Equals(name, insertTemplateType.Name))
+        if (String.Equals(name, INSERT.Name))
         {
-            return insertTemplateType;
+            return INSERT;
         }
 
         // Multipart
-        TemplateType multipartTemplateType = MULTIPART;
-        if (String.Equals(name, multipartTemplateType.Name))
+        if (String.Equals(name, MULTIPART.Name))
         {
-            return multipartTemplateType;
+            return MULTIPART;
         }
 
         // An unknown or null name yields null rather than throwing; Template.TemplateType passes
