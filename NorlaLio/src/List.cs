@@ -26,7 +26,7 @@ namespace NorlaLio {
         public void RemoveValueAt(Int32 piIndex)
         {
             if (piIndex < Value.Count)
-                Value.RemoveAt(piIndex); ;
+                Value.RemoveAt(piIndex);
         }
 
         // Remove the Value
